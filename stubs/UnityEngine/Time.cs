@@ -1,0 +1,29 @@
+// Stand-in for Unity's engine part: Time (a fixed 60 frames per unscaled second).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal const float unscaledDeltaTime = 1f / 60f;
+        internal static float unscaledTime;
+        internal static int frameCount;
+
+        public static float timeScale { get; set; } = 1f;
+        public static float deltaTime => unscaledDeltaTime * timeScale;
+        public static float time { get; internal set; }
+
+        internal static void Advance()
+        {
+            frameCount++;
+            unscaledTime += unscaledDeltaTime;
+            time += deltaTime;
+        }
+
+        internal static void Reset()
+        {
+            frameCount = 0;
+            unscaledTime = 0f;
+            time = 0f;
+            timeScale = 1f;
+        }
+    }
+}
