@@ -1,0 +1,155 @@
+// Stand-in for Unity's legacy Animation: clip states with time, speed and wrap mode, cross-fades and queues (no poses).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum WrapMode
+    {
+        Once = 1,
+        Loop = 2,
+        ClampForever = 8,
+    }
+
+    public enum QueueMode
+    {
+        CompleteOthers = 0,
+        PlayNow = 5,
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
+
+    public class AnimationState
+    {
+        public float speed = 1f;
+        public float time;
+        public WrapMode wrapMode = WrapMode.Once;
+        internal string name;
+        internal float length;
+        internal bool playing;
+
+        internal AnimationState Copy() =>
+            new AnimationState { speed = speed, wrapMode = wrapMode, name = name, length = length };
+    }
+
+    public class Animation : Behaviour
+    {
+        // Clips are kept in a list so Instantiate copies them; a copy starts with fresh states built from them.
+        internal List<AnimationClip> clips = new List<AnimationClip>();
+        Dictionary<string, AnimationState> states;
+        HashSet<AnimationState> clones;
+        Queue<AnimationState> queue;
+
+        void Init()
+        {
+            states ??= new Dictionary<string, AnimationState>();
+            clones ??= new HashSet<AnimationState>();
+            queue ??= new Queue<AnimationState>();
+        }
+
+        // Host API: gives the Animation a clip (as the inspector's clip list does).
+        public void AddClip(AnimationClip clip)
+        {
+            if (clip == null) return;
+            if (!clips.Contains(clip)) clips.Add(clip);
+            states?.Remove(clip.name);
+        }
+
+        // A state per clip name; a name without a clip gets a state of the default length (1 s).
+        public AnimationState this[string name]
+        {
+            get
+            {
+                Init();
+                if (states.TryGetValue(name, out AnimationState s)) return s;
+                AnimationClip clip = clips.Find(c => c != null && c.name == name);
+                return states[name] = new AnimationState { name = name, length = clip != null ? clip.length : 1f };
+            }
+        }
+
+        List<AnimationState> Playing()
+        {
+            Init();
+            var list = new List<AnimationState>();
+            foreach (AnimationState s in states.Values) if (s.playing) list.Add(s);
+            foreach (AnimationState s in clones) if (s.playing) list.Add(s);
+            return list;
+        }
+
+        static void Halt(AnimationState s)
+        {
+            s.playing = false;
+            s.time = 0f;
+        }
+
+        void StopAllBut(AnimationState keep)
+        {
+            foreach (AnimationState s in Playing()) if (s != keep) Halt(s);
+            clones.RemoveWhere(s => !s.playing);
+            queue.Clear();
+        }
+
+        // A state that is already playing goes on from its time; a stopped one starts from its time (0 after a stop).
+        public bool Play(string animation)
+        {
+            AnimationState s = this[animation];
+            StopAllBut(s);
+            s.playing = true;
+            return true;
+        }
+
+        public void CrossFade(string animation) => Play(animation);
+
+        public void CrossFade(string animation, float fadeLength) => Play(animation);
+
+        // Plays a copy of the state: at once (PlayNow) or once every other state has stopped (CompleteOthers).
+        public AnimationState PlayQueued(string animation, QueueMode queue)
+        {
+            AnimationState copy = this[animation].Copy();
+            bool idle = Playing().Count == 0;
+            if (queue == QueueMode.PlayNow || idle)
+            {
+                if (queue == QueueMode.PlayNow) StopAllBut(null);
+                copy.playing = true;
+                clones.Add(copy);
+            }
+            else
+            {
+                this.queue.Enqueue(copy);
+            }
+            return copy;
+        }
+
+        public bool IsPlaying(string name)
+        {
+            foreach (AnimationState s in Playing()) if (s.name == name) return true;
+            return false;
+        }
+
+        public void Stop() => StopAllBut(null);
+
+        internal override void EngineTick()
+        {
+            foreach (AnimationState s in Playing())
+            {
+                s.time += Time.deltaTime * s.speed;
+                if (s.time < s.length && s.time >= 0f) continue;
+                if (s.wrapMode == WrapMode.Loop)
+                    s.time = s.length > 0f ? ((s.time % s.length) + s.length) % s.length : 0f;
+                else if (s.wrapMode == WrapMode.ClampForever)
+                    s.time = Mathf.Clamp(s.time, 0f, s.length);
+                else
+                    Halt(s);
+            }
+            clones.RemoveWhere(s => !s.playing);
+            if (queue.Count > 0 && Playing().Count == 0)
+            {
+                AnimationState next = queue.Dequeue();
+                next.playing = true;
+                clones.Add(next);
+            }
+        }
+    }
+}
