@@ -1,0 +1,58 @@
+// Stands in for iTween's event component (iTweenEvent): a plain stand-in that holds one tween's
+// type and values, as set in the inspector, and starts that tween on its own object on Play().
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class iTweenEvent : MonoBehaviour
+{
+    public enum TweenType { MoveTo, ValueTo, AudioTo }
+
+    /// <summary>One inspector value; references to objects are remapped by Instantiate.</summary>
+    [Serializable]
+    internal class Entry
+    {
+        public string key;
+        public string text;
+        public float number;
+        public bool flag;
+        public Vector3 vector;
+        public UnityEngine.Object reference;
+        public int kind; // 0 number, 1 bool, 2 Vector3, 3 object reference, 4 text
+    }
+
+    public string tweenName = "";
+    public TweenType type = TweenType.MoveTo;
+    [SerializeField] List<Entry> values = new List<Entry>();
+
+    /// <summary>Sets one of the tween's values: a string (also for enum names such as easetype), a
+    /// number, a bool, a Vector3 or an object reference (GameObject, Transform, iTweenPath).</summary>
+    public void SetValue(string key, object value)
+    {
+        values.RemoveAll(e => string.Equals(e.key, key, StringComparison.OrdinalIgnoreCase));
+        Entry entry = new Entry { key = key };
+        if (value is bool) { entry.kind = 1; entry.flag = (bool)value; }
+        else if (value is Vector3) { entry.kind = 2; entry.vector = (Vector3)value; }
+        else if (value is UnityEngine.Object) { entry.kind = 3; entry.reference = (UnityEngine.Object)value; }
+        else if (value is string || value is Enum) { entry.kind = 4; entry.text = value.ToString(); }
+        else { entry.kind = 0; entry.number = Convert.ToSingle(value); }
+        values.Add(entry);
+    }
+
+    public void Play()
+    {
+        Hashtable args = new Hashtable();
+        foreach (Entry e in values)
+        {
+            args[e.key] = e.kind == 1 ? e.flag : e.kind == 2 ? e.vector : e.kind == 3 ? e.reference
+                : e.kind == 4 ? (object)e.text : e.number;
+        }
+        switch (type)
+        {
+            case TweenType.MoveTo: iTween.MoveTo(gameObject, args); break;
+            case TweenType.ValueTo: iTween.ValueTo(gameObject, args); break;
+            case TweenType.AudioTo: iTween.AudioTo(gameObject, args); break;
+        }
+    }
+}
