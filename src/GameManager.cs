@@ -117,7 +117,7 @@ public class GameManager : MonoBehaviour {
 	void Update() {
 		
 		// Increase Character Speed Little by Little
-		if(isStartCountTime && !IsSlowMotion && GameConfig.speedIncrease < GameConfig.speedIncreaseMax) {
+		if(isStartCountTime && !IsSlowMotion && Time.timeScale < GameConfig.speedIncreaseMax) {
 			if (float.IsNaN(tickSpeedCalc)) {
 				tickSpeedCalc = 1;
 			}
@@ -380,7 +380,7 @@ public class GameManager : MonoBehaviour {
 		set { 
 			if(_lastGender != value) {
 				_lastGender = value;
-				PlayerPrefs.SetInt(KEY_LAST_GENDER, (_lastGender == Avatar.AvatarGender.Male) ? 0 : 1);
+				PlayerPrefs.SetInt(KEY_LAST_GENDER, (_lastGender == Avatar.AvatarGender.MALE) ? 0 : 1);
 			}
 		}
 	}
@@ -415,7 +415,7 @@ public class GameManager : MonoBehaviour {
 	public static void LoadAllSavedData() {
 		_isBGMMute = PlayerPrefs.GetInt(KEY_BGM, 0) == 0 ? false : true;
 		_isSFXMute = PlayerPrefs.GetInt(KEY_SFX, 0) == 0 ? false : true;
-		_lastGender = (PlayerPrefs.GetInt(KEY_LAST_GENDER, 0) == 0) ? Avatar.AvatarGender.Male : Avatar.AvatarGender.Female;
+		_lastGender = (PlayerPrefs.GetInt(KEY_LAST_GENDER, 0) == 0) ? Avatar.AvatarGender.MALE : Avatar.AvatarGender.FEMALE;
 		// Tutorial defaults to on when no value has been saved.
 		_isTutorial = PlayerPrefs.GetInt(KEY_IS_TUTORIAL, 1) == 0 ? false : true;
 		_idxCostume = PlayerPrefs.GetInt(KEY_IDX_COSTUME, 0);

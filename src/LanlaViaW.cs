@@ -143,7 +143,7 @@ public class LanlaViaW : MonoBehaviour
                     #region SHOWING
 
                     Vector3 destination;
-                    if(GameManager.avatar.m_gender == Avatar.Gender.MALE)
+                    if(GameManager.avatar.m_gender == Avatar.AvatarGender.MALE)
                     {
                         destination = GameManager.avatar.transform.position + (-GameManager.avatar.transform.right * 1.0f) + (GameManager.avatar.transform.forward * m_distanceToAvatar);
                     }
@@ -180,7 +180,7 @@ public class LanlaViaW : MonoBehaviour
                 case UpdateState.RUNNING:
                     #region RUNNING
 
-                    if (GameManager.avatar.m_gender == Avatar.Gender.MALE)
+                    if (GameManager.avatar.m_gender == Avatar.AvatarGender.MALE)
                     {
                         destination = GameManager.avatar.transform.position + (-GameManager.avatar.transform.right * 1.0f) + (GameManager.avatar.transform.forward * m_distanceToAvatar);
                     }

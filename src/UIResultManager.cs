@@ -100,7 +100,7 @@ public class UIResultManager : MonoBehaviour
 			imageProcessor.combiner.frontCoverTexture		= tex;
 
             // Get photoRect based on avatar gender
-            photoRect       = (GameManager.avatar.m_gender == BaseAvatar.AvatarGender.MALE) ? photoRectMale : photoRectFemale;
+            photoRect       = (GameManager.avatar.m_gender == Avatar.AvatarGender.MALE) ? photoRectMale : photoRectFemale;
             
             Debug.Log(photoRect.Length);
             
