@@ -119,7 +119,7 @@ public class Avatar : MonoBehaviour
 	public ParticleSystem m_particleOptimis;
 	public int m_particleOptimisNum = 10;
 
-	public float[] m_distanceTutorial = new float[] { 167f, 137f, 107f, 77f, 47f, 17f };
+	public float[] m_distanceTutorial = new float[] { 17f, 47f, 77f, 107f, 137f, 167f };
 
 	private CapsuleCollider m_capsuleColl;
 	private InputSwipeDetector m_inputSwipeScript;
@@ -841,10 +841,8 @@ public class Avatar : MonoBehaviour
 			if (GameManager.isStartCountTime) {
 				GameManager.runDistance += moveDistance;
 
-				// Tutorial prompts fire at cumulative run distances 17, 47, 77, 107, 137 and 167
-				// read from the end of m_distanceTutorial, but here the index walks from the
-				// front, so the first prompt fires once runDistance passes m_distanceTutorial[0]
-				// (167 by default) and every later entry is already passed.
+				// Tutorial prompts fire at cumulative run distances 17, 47, 77, 107, 137 and 167,
+				// walking m_distanceTutorial from the front.
 				if (m_isTutorial) {
 					if (GameManager.runDistance >= m_distanceTutorial [m_idxTutorial]) {
 						// Trims this frame's step so the score stops exactly on the tutorial mark,
@@ -910,19 +908,17 @@ public class Avatar : MonoBehaviour
 			bool isFinish = false;
 			if (m_currLane.isCurveRight) {
 				m_rotDist += rotAngle360;
-				// m_rotDist accumulates the turn; once it passes ±90 the overshoot is taken as
-				// this frame's last turn and the curve lane is finished.
+				// m_rotDist accumulates the turn; once it passes ±90 this frame's step is cut by
+				// the overshoot, so the turn totals exactly 90, and the curve lane is finished.
 				if (m_rotDist > 90) {
-					// Running 95 degrees in total gives rotAngle360 = 5 on the finishing frame, so
-					// the total rotation is not 90 degrees but ends past it.
-					rotAngle360 = m_rotDist - 90;
+					rotAngle360 -= m_rotDist - 90;
 					isFinish = true;
 				}
 			} else {
 				rotAngle360 *= -1;
 				m_rotDist += rotAngle360;
 				if (m_rotDist < -90) {
-					rotAngle360 = m_rotDist + 90;
+					rotAngle360 -= m_rotDist + 90;
 					isFinish = true;
 				}
 			}

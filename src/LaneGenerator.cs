@@ -712,7 +712,7 @@ public class LaneGenerator : MonoBehaviour {
 
 				bool isPlaced = false;
 				for(int i = 0; i < length-1 && i < 30; i++) {
-					isPlaced = PlaceCollectible(collectibleLane, i, collectibleLane.collectibleComponent.gridTypes[collectibleGrid]);
+					isPlaced = PlaceCollectible(collectibleLane, i, collectibleLane.collectibleComponent.gridTypes[i]);
 				}
 
 				if(length < 30) {

@@ -40,9 +40,7 @@ public class Shine : MonoBehaviour
         {
             if (m_delayShineTick <= m_delayShine)
             {
-                // The tick grows by m_delayShine per second, so the wait is about one second for
-                // any positive delay (2 per second against a limit of 2).
-                m_delayShineTick += m_delayShine * Time.deltaTime;
+                m_delayShineTick += Time.deltaTime;
             }
             else
             {
