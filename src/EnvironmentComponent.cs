@@ -255,7 +255,7 @@ public class EnvironmentComponent : MonoBehaviour {
         GameObject sideBox1 = new GameObject("sideBox1");
         sideBox1.transform.parent = transform;
         // Colliders at 2 track widths to each side, centred on the segment's 30-unit length.
-        sideBox1.transform.localPosition = transform.forward * 30 / 2 + transform.right * GameConfig.trackWidth * 2;
+        sideBox1.transform.localPosition = Vector3.forward * 30 / 2 + Vector3.right * GameConfig.trackWidth * 2;
         sideBox1.transform.localRotation = Quaternion.identity;
         BoxCollider boxCollider = sideBox1.AddComponent<BoxCollider>();
         boxCollider.size = new Vector3(1, 1, 30);
@@ -263,7 +263,7 @@ public class EnvironmentComponent : MonoBehaviour {
 
         GameObject sideBox2 = new GameObject("sideBox1");
         sideBox2.transform.parent = transform;
-        sideBox2.transform.localPosition = transform.forward * 30 / 2 - transform.right * GameConfig.trackWidth * 2;
+        sideBox2.transform.localPosition = Vector3.forward * 30 / 2 - Vector3.right * GameConfig.trackWidth * 2;
         sideBox2.transform.localRotation = Quaternion.identity;
         BoxCollider boxCollider2 = sideBox2.AddComponent<BoxCollider>();
         boxCollider2.size = new Vector3(1, 1, 30);

@@ -182,7 +182,7 @@ public class FBControl : MonoBehaviour
             "http://www.campaign-game.example/main/content/game",
             string.Empty,
             null,
-            null
+            OnShare
         );
     }
 
