@@ -1,0 +1,451 @@
+// One test per job of design.md's "The jobs", driven as the program joins it: the example's scene
+// stand-ins, frames, and the example's typed commands (click, swipe, key, wait).
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobTests : GameTest
+{
+    // ---- helpers
+
+    /// <summary>Stdout written while the action runs (GA lines, share lines).</summary>
+    static string Capture(Action action)
+    {
+        TextWriter old = Console.Out;
+        var writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); } finally { Console.SetOut(old); }
+        return writer.ToString();
+    }
+
+    /// <summary>The menu with the tutorial already seen (as saved), then Play: the run is on.</summary>
+    static Avatar StartRun()
+    {
+        PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, 0);
+        Load("LaneTest");
+        Run("wait 2\nclick ButtonPlay\nwait 3.2");
+        Assert.True(GameManager.isStartCountTime);
+        return GameManager.avatar;
+    }
+
+    /// <summary>A box the way a level part holds one: a front hazard at the runner's right hand plus (x, z).</summary>
+    static GameObject Hazard(Avatar runner, float x, float z, Vector3 size)
+    {
+        var go = new GameObject("Test Hazard");
+        go.tag = GameManager.TAG_HAZARD_FRONT;
+        go.transform.position = runner.transform.position + new Vector3(x, 0, z);
+        go.AddComponent<BoxCollider>().size = size;
+        go.GetComponent<BoxCollider>().center = new Vector3(0, size.y / 2, 0);
+        return go;
+    }
+
+    static void RunUntil(Func<bool> done, float maxSeconds)
+    {
+        for (int i = 0; i < maxSeconds * 60 && !done(); i++) Host.Frame();
+    }
+
+    static bool Shows(string line) => Screen().Contains(line);
+
+    static Texture2D ReadPng(string path)
+    {
+        var tex = new Texture2D(1, 1);
+        Assert.True(tex.LoadImage(File.ReadAllBytes(path)));
+        return tex;
+    }
+
+    // ---- 1..19
+
+    [Fact]
+    public void Job01_SplashInitialisesSocialSendsAnalyticsAndOpensMenuAfter4s()
+    {
+        Load("Splash");
+        Run("wait 3.9");
+        Assert.Equal("Splash", Host.LoadedLevelName);
+        Run("wait 0.2");
+        Assert.Equal("LaneTest", Host.LoadedLevelName);
+        Assert.True(SPFacebook.instance.IsInited);
+        Assert.True(SPTwitter.instance.IsInited);
+        string ga = Capture(GA_Queue.ForceSubmit);
+        Assert.Contains("event_id=\"Start App\"", ga);
+        Assert.Contains("event_id=\"android:Version:1.5\"", ga);
+    }
+
+    [Fact]
+    public void Job02_LoadingOpensStoredSceneAndSubmitsAnalytics()
+    {
+        Load("Result");
+        Run("wait 0.5");
+        string output = Capture(() => Run("click ButtonHome"));
+        Assert.Equal("Loading", Host.LoadedLevelName);
+        Assert.Equal("LaneTest", PlayerPrefs.GetString("lv_auto_load", ""));
+        output += Capture(() => Run("wait 0.1"));
+        Assert.Equal("LaneTest", Host.LoadedLevelName);
+        Assert.Contains("GA design event_id=\"Result:Home\"", output);
+        Assert.Equal("", Capture(GA_Queue.ForceSubmit)); // the queue went out
+    }
+
+    [Fact]
+    public void Job03_MenuChoosesRunnerBySwipeKeyAndButtonAndSavesIt()
+    {
+        Load("LaneTest");
+        Run("wait 2\nswipe left\nwait 1");
+        Assert.Equal("Runner Female", GameManager.avatar.name);
+        Run("key Left\nwait 1");
+        Assert.Equal("Runner Male", GameManager.avatar.name);
+        Run("click ButtonRight\nwait 2.5\nclick ButtonPlay\nwait 3.5");
+        Assert.Equal("Runner Female", GameManager.avatar.name);
+        Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_LAST_GENDER, -1));
+        Assert.Null(Host.Find("Runner Male"));
+    }
+
+    [Fact]
+    public void Job04_CostumeCyclesBothRunnersAndIsSaved()
+    {
+        Load("LaneTest");
+        Run("wait 1\nclick ButtonCostume\nclick ButtonCostume\nclick ButtonCostume\nclick ButtonCostume");
+        Assert.Equal(4, PlayerPrefs.GetInt(GameManager.KEY_IDX_COSTUME, -1));
+        Assert.Equal("Runner Male skin 4", Host.Find("Runner Male").GetComponent<Avatar>().m_renderer.sharedMesh.name);
+        Assert.Equal("Runner Female skin 4", Host.Find("Runner Female").GetComponent<Avatar>().m_renderer.sharedMesh.name);
+        Run("click ButtonCostume");
+        Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_IDX_COSTUME, -1));
+        Assert.Equal("Runner Male skin 0", Host.Find("Runner Male").GetComponent<Avatar>().m_renderer.sharedMesh.name);
+    }
+
+    [Fact]
+    public void Job05_OptionsTogglesMusicAndSoundAndSavesThem()
+    {
+        Load("LaneTest");
+        Run("wait 2\nclick ButtonOptions\nwait 1\nclick ButtonBGMOn\nclick ButtonSFXOn\nwait 1");
+        AudioManager audio = GameManager.audioManager;
+        Assert.False(audio.m_audioSourceBGM.isPlaying);
+        Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_BGM, 0));
+        Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_SFX, 0));
+        Assert.Equal(0f, audio.m_audioSourceGo.volume);
+        Assert.Equal(0f, GameManager.avatar.m_audioSourceJump.volume);
+        Assert.True(Shows("button ButtonBGMOff: enabled") && !Shows("button ButtonBGMOn: enabled"));
+        Run("click ButtonBGMOff\nclick ButtonSFXOff\nclick ButtonClose\nwait 1");
+        Assert.True(audio.m_audioSourceBGM.isPlaying);
+        Assert.Equal(1f, GameManager.avatar.m_audioSourceJump.volume);
+        Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_SFX, 1));
+        Assert.False(Host.Find("PopUpOptions").activeInHierarchy);
+        Assert.True(Shows("button ButtonPlay: enabled"));
+    }
+
+    [Fact]
+    public void Job06_RunGeneratesAheadSpeedsUpAndScoresDistance()
+    {
+        Avatar runner = StartRun();
+        Run("wait 10");
+        float z = runner.transform.position.z;
+        Assert.True(z > 80);
+        Assert.Contains(Host.FindAll<LaneComponent>(), l => l.transform.position.z > z + 30);
+        Assert.Contains(Host.FindAll<EnvironmentComponent>(), e => e.transform.position.z > z);
+        Assert.True(Time.timeScale > 1f);
+        Assert.True(GameManager.score >= GameManager.runDistance && GameManager.runDistance > 80);
+        Assert.True(Shows("label LabelScore: " + UIIngameManager.formatNumber((int)GameManager.score)));
+        Assert.True(Shows("slider BarAspiration: " + Host.FindAll<UISlider>()[0].value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)));
+    }
+
+    [Fact]
+    public void Job07_StrafeJumpSlideAndSideHitBouncesBack()
+    {
+        Avatar runner = StartRun();
+        Run("key Left\nwait 0.6");
+        Assert.Equal(-1f, runner.transform.position.x, 2);
+        Run("key Right\nwait 0.6");
+        Assert.Equal(0f, runner.transform.position.x, 2);
+        Run("key Jump\nwait 0.3");
+        Assert.True(runner.transform.position.y > 0.5f);
+        Run("wait 1.5\nkey Slide");
+        Assert.Equal(0.7f, runner.GetComponent<CapsuleCollider>().height, 3);
+        Run("wait 1.5");
+        LaneComponent middle = runner.m_currLane;
+        Hazard(runner, -0.9f, 1.5f, new Vector3(0.6f, 3, 4));
+        Run("key Left\nwait 1");
+        Assert.True(runner.m_isAlive);
+        Assert.Same(middle, runner.m_currLane);
+        Assert.Equal(0f, runner.transform.position.x, 2);
+    }
+
+    [Fact]
+    public void Job08_CoinAddsFiftyTimesMultiplierFillsBarAndClimbsCombo()
+    {
+        Avatar runner = StartRun();
+        GameManager.BarMultiplier = 8; // x2, as after eight supporters
+        GameObject prefab = LaneGenerator.Instance.collectiblePrefab;
+        Vector3 ahead = runner.transform.position + new Vector3(0, 0, 6);
+        var coins = new[] { UnityEngine.Object.Instantiate(prefab, ahead, Quaternion.identity) as GameObject,
+            UnityEngine.Object.Instantiate(prefab, ahead + new Vector3(0, 0, 2), Quaternion.identity) as GameObject };
+        Run("wait 1.2");
+        Assert.True(coins.All(c => c == null));
+        Assert.True(GameManager.BarAspiration >= 2);
+        Assert.Equal(100f * GameManager.BarAspiration, GameManager.score - GameManager.runDistance, 1);
+        Assert.True(Host.FindAll<UISlider>()[0].value > 0);
+        Assert.Contains(Host.FindAll<AudioSource>(), s => s.gameObject.name == "One shot audio" && s.clip.name == "coin 1");
+    }
+
+    [Fact]
+    public void Job09_PassingSupporterPopsUpAndRaisesMultiplier()
+    {
+        Avatar runner = StartRun();
+        GameManager.BarMultiplier = 7;
+        GameObject prefab = ThemeManager.instance.activeTheme.npc[0];
+        var supporter = UnityEngine.Object.Instantiate(prefab, runner.transform.position + new Vector3(-1, 0, 6), Quaternion.identity) as GameObject;
+        Run("wait 1.5");
+        Assert.Equal(8u, GameManager.BarMultiplier);
+        Assert.Equal(2u, GameManager.multiplier);
+        Assert.Equal(GameManager.holderLeft, supporter.transform.parent);
+        Assert.True(Shows("label LabelMultiplier: x2"));
+        Assert.Contains(new[] { "wave_left", "show" }, supporter.GetComponent<Animation>().IsPlaying); // NPCAnimXar
+    }
+
+    [Fact]
+    public void Job10_FullBarBringsCompanionCameoSlowMotionThenThemeCyclesAndLimitRises()
+    {
+        StartRun();
+        int theme = ThemeManager.instance.activeIndex;
+        GameManager.BarAspiration = GameConfig.barAspirationLimit;
+        Run("wait 0.1");
+        var companion = Host.FindAll<LanlaViaW>().Single();
+        Assert.Single(Host.FindAll<CameoAvatar>(), c => c.enabled && c.gameObject.name.StartsWith("Cameo Female"));
+        Assert.True(GameManager.IsSlowMotion);
+        Assert.Equal(0f, Time.timeScale);
+        RunUntil(() => !GameManager.IsLanlaViaWActive, 60);
+        Assert.False(GameManager.IsLanlaViaWActive);
+        Assert.True(companion == null);
+        Assert.Equal((theme + 1) % 5, ThemeManager.instance.activeIndex);
+        Assert.Equal(250u, GameConfig.barAspirationLimit);
+        Assert.Contains(Host.FindAll<ObstacleTemplate>(), t => !t.gameObject.activeInHierarchy && t.tag != "Untagged");
+        Assert.True(GameManager.avatar.m_isAlive);
+    }
+
+    [Fact]
+    public void Job11_CurveTakesChosenBranchAndDisposesTheOther()
+    {
+        Avatar runner = StartRun();
+        LaneGenerator.Instance.isGenerateTurn = true;
+        Run("wait 0.1");
+        Assert.True(GameManager.isWaitingForTurn);
+        LaneComponent left = LaneGenerator.Instance.leftTurnLane, right = LaneGenerator.Instance.rightTurnLane;
+        LaneComponent chosenExit = left.neighborFront, otherExit = right.neighborFront;
+        Run("key Left");
+        RunUntil(() => !GameManager.isWaitingForTurn, 25);
+        Assert.Same(left, runner.m_currLane);
+        Run("wait 6");
+        Assert.Equal(270f, runner.transform.eulerAngles.y, 1);
+        Assert.Same(chosenExit, runner.m_currLane);
+        Run("wait 7.5"); // the other exit goes 12 s after the choice; the chosen one stays
+        Assert.True(otherExit == null);
+        Assert.False(chosenExit == null);
+    }
+
+    [Fact]
+    public void Job12_FrontHitKillsSavesHiScoreAndShowsResultAfter5s()
+    {
+        Avatar runner = StartRun();
+        Hazard(runner, 0, 3, new Vector3(1, 3, 1));
+        Run("wait 0.5");
+        Assert.False(runner.m_isAlive);
+        int score = (int)GameManager.score;
+        Run("wait 4.5");
+        Assert.Equal("LaneTest", Host.LoadedLevelName);
+        Run("wait 0.6");
+        Assert.Equal("Result", Host.LoadedLevelName);
+        Assert.Equal(score, PlayerPrefs.GetInt(GameManager.KEY_HI_SCORE, 0));
+        Assert.True(Shows("label LabelScore: " + UIIngameManager.formatNumber(score)));
+        Assert.True(Shows("label LabelBest: " + UIIngameManager.formatNumber(score)));
+    }
+
+    [Fact]
+    public void Job13_TutorialPromptsPauseUntilTheMatchingInput()
+    {
+        Load("LaneTest");
+        Run("wait 2\nclick ButtonPlay");
+        foreach (var (key, caption) in new[] { ("Jump", "up to jump"), ("Jump", "up to jump"), ("Slide", "down to slide"),
+            ("Slide", "down to slide"), ("Right", "right"), ("Left", "left") })
+        {
+            RunUntil(() => Time.timeScale == 0f, 10);
+            Run("wait 0.5");
+            Assert.True(Shows("label LabelTutorial: Swipe " + caption), caption);
+            Run("key " + (key == "Jump" ? "Slide" : "Jump") + "\nwait 0.5");
+            Assert.Equal(0f, Time.timeScale);
+            Run("key " + key + "\nwait 0.1");
+            Assert.True(Time.timeScale > 0f);
+        }
+        Run("wait 3");
+        Assert.True(GameManager.avatar.m_isAlive);
+        Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_IS_TUTORIAL, 1));
+    }
+
+    [Fact]
+    public void Job14_PauseByButtonOrEscapeResumesTogglesAndGoesHome()
+    {
+        StartRun();
+        Run("click ButtonPause\nwait 1");
+        float score = GameManager.score;
+        Assert.Equal(0f, Time.timeScale);
+        Run("click ButtonSFXOn\nwait 1");
+        Assert.Equal(score, GameManager.score);
+        Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_SFX, 0));
+        Assert.Equal(0f, GameManager.avatar.m_audioSourceJump.volume);
+        Run("click ButtonResume\nwait 1");
+        Assert.True(Time.timeScale >= 1f && GameManager.score > score);
+        Run("key Escape\nwait 1");
+        Assert.Equal(0f, Time.timeScale);
+        Run("click ButtonMainMenu\nwait 0.1");
+        Assert.Equal("LaneTest", Host.LoadedLevelName);
+        Assert.False(GameManager.isStartCountTime);
+        Assert.True(Shows("button ButtonPlay: enabled"));
+    }
+
+    [Fact]
+    public void Job15_ResultAfterBonusTakesBlendedPhotoSharesAndRetries()
+    {
+        string camera = Path.Combine(DataPath, "camera.png");
+        var frame = new Texture2D(640, 480);
+        frame.SetPixels(Enumerable.Repeat(new Color(0, 0, 1, 1), 640 * 480).ToArray());
+        File.WriteAllBytes(camera, frame.EncodeToPNG());
+        Environment.SetEnvironmentVariable("RUNNER_CAMERA_PNG", camera);
+        try
+        {
+            GameManager.isJokowiShowed = true;
+            GameManager.score = 1234;
+            GameManager.hiScore = 5000;
+            Load("Result");
+            GameManager.avatar = Host.Find("Male").GetComponent<Avatar>();
+            Run("wait 0.2");
+            Assert.True(Shows("label LabelTakePhoto: Take photo"));
+            Run("click ButtonTakePhoto\nwait 0.2\nclick ButtonCapture\nwait 0.2");
+            Assert.True(File.Exists(DataPath + "/Snap.png"));
+            Assert.True(Shows("label LabelScore: 1.234") && Shows("label LabelBest: 5.000") && Shows("texture Picture: 96x72"));
+            Texture2D picture = Resources.Load<Texture2D>("result_photo_4");
+            Run("click ButtonShareNative");
+            Texture2D blended = ReadPng(Path.Combine(DataPath, "share_native.png"));
+            Assert.Equal(new Color(0, 0, 1, 1), blended.GetPixels()[38 + 30 * 96]);
+            Color corner = picture.GetPixels()[5 + 5 * 96];
+            corner.a = 1;
+            Assert.Equal(corner, blended.GetPixels()[5 + 5 * 96]);
+            Run("click ButtonShareInstagram\nclick ButtonShareTwitter\nclick ButtonShareFacebook\nclick ButtonShareFacebook");
+            foreach (string name in new[] { "share_instagram.png", "share_twitter.png", "share_facebook.png" })
+                Assert.True(File.Exists(Path.Combine(DataPath, name)), name);
+            Run("click ButtonRetry\nwait 0.2");
+            Assert.Equal("LaneTest", Host.LoadedLevelName);
+            Assert.True(GameManager.isStartCountTime);
+        }
+        finally { Environment.SetEnvironmentVariable("RUNNER_CAMERA_PNG", null); }
+    }
+
+    [Fact]
+    public void Job16_CreditsShowSupportersCaptionsAndGoHome()
+    {
+        Load("Credits");
+        Run("wait 4");
+        Assert.True(Shows("label LabelName: rowan halvorsen") && Shows("label LabelRole: as programmer"));
+        Assert.True(Time.timeScale < 0.1f); // slow motion ramps down before the supporter
+        Run("wait 2.5");
+        Assert.Equal(1f, Time.timeScale); // and back up as the supporter rises
+        Assert.Equal("HolderLeft", Host.Find("Supporter 0").transform.parent.name);
+        RunUntil(() => Shows("label CreditsEnd0: thank you for playing"), 90);
+        Assert.True(Shows("label CreditsEnd0: thank you for playing"));
+        Run("click ButtonHome\nwait 0.1");
+        Assert.Equal("LaneTest", Host.LoadedLevelName);
+    }
+
+    [Fact]
+    public void Job17_EscapeInMenuQuits()
+    {
+        Load("LaneTest");
+        Run("wait 1");
+        Assert.False(Host.QuitRequested);
+        Run("key Escape");
+        Assert.True(Host.QuitRequested);
+    }
+
+    [Fact]
+    public void Job18_FacebookPostUploadsTheSavedSnapBlend()
+    {
+        var snap = new Texture2D(320, 320);
+        snap.SetPixels(Enumerable.Repeat(new Color(1, 0, 0, 1), 320 * 320).ToArray());
+        File.WriteAllBytes(DataPath + "/Snap.png", snap.EncodeToPNG());
+        GameManager.isJokowiShowed = true;
+        Load("Result");
+        GameManager.avatar = Host.Find("Female").GetComponent<Avatar>();
+        Run("wait 0.2\nclick ButtonNext");
+        string output = Capture(() => Run("click ButtonPostFacebook\nwait 0.1"));
+        Assert.Contains("[Facebook] photo upload \"Run with the guest star!\"", output);
+        Texture2D sent = ReadPng(Path.Combine(DataPath, "facebook_photo.png"));
+        Assert.Equal(new Color(1, 0, 0, 1), sent.GetPixels()[58 + 30 * 96]);
+        Assert.True(Shows("button ButtonPostFacebook: disabled"));
+    }
+
+    [Fact]
+    public void Job19_MenuAndRunSceneComponentsDoTheirWork()
+    {
+        PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, 0);
+        Load("LaneTest");
+        LaneGenerator.Instance.generateTurnChance = 0; // no turn: the road bends freely
+        GameManager.isJokowiShowed = true; // as after a bonus: posters on the buildings
+        Run("wait 0.1");
+        Assert.False(Host.Find("PopUpOptions").activeInHierarchy); // UIUtilityManager
+        Assert.False(Host.Find("InGame").activeInHierarchy);
+        Run("wait 3");
+        Assert.True(Host.Find("Shine").GetComponent<SpriteRenderer>().color.a > 0.9f); // Shine
+        GameObject back = Host.Find("Back Scene(Clone)"); // BackSceneGenerator, CombineChildren
+        Assert.True(back.GetComponent<MeshRenderer>().enabled);
+        Assert.False(back.transform.FindChild("Skyline 0").GetComponent<MeshRenderer>().enabled);
+        Run("click ButtonPlay\nwait 3");
+        RunUntil(() => LaneCurveManager.instance.currentCurve.x != 0, 10);
+        Assert.NotEqual(0f, LaneCurveManager.instance.currentCurve.x); // LaneCurveManager
+        Assert.True(Vector3.Distance(Host.Find("Camera Rig").transform.position, back.transform.position) < 0.5f); // CopyCat
+        Assert.True(back.transform.position.z > 20);
+        Transform tree = Host.Find("Tree(Clone)").transform; // Billboard
+        Assert.True(Vector3.Angle(tree.forward, -Camera.main.transform.forward) < 1f);
+        Avatar runner = GameManager.avatar;
+        GameObject prefab = LaneGenerator.Instance.collectiblePrefab;
+        var far = UnityEngine.Object.Instantiate(prefab, runner.transform.position + new Vector3(5, 0, 20), Quaternion.identity) as GameObject;
+        var near = UnityEngine.Object.Instantiate(prefab, runner.transform.position + new Vector3(0, -0.45f, 0), Quaternion.identity) as GameObject;
+        Host.Frame();
+        Assert.Equal(-0.3375f, near.transform.position.y, 3); // MagneticItem: a quarter of the way to the runner
+        Run("wait 0.1");
+        Assert.Equal(360f * Time.time % 360f, far.transform.eulerAngles.y, 0); // RotatingObject: a turn a second, in step
+        RunUntil(() => Host.Find("Poster(Clone)") != null, 10); // BaligoSpawner
+        Assert.NotNull(Host.Find("Poster(Clone)").transform.parent.GetComponent<BaligoSpawner>());
+    }
+
+    [Fact]
+    public void Job19_FloodThemeLaysGroundCoverChain()
+    {
+        PlayerPrefs.SetInt("theme_idx", 2); // the flood theme, as saved by the last bonus
+        StartRun();
+        GroundCover first = EnvironmentGenerator.Instance.firstGroundCover;
+        Assert.Equal(GameManager.TAG_GROUND_COVER, first.gameObject.tag);
+        Assert.Equal(8, first.gameObject.layer);
+        Assert.Equal("Water Start(Clone)", first.visual.name);
+        Assert.Equal("Water(Clone)", first.nextCover.visual.name);
+        Assert.Same(first, first.nextCover.prevCover);
+    }
+
+    [Fact]
+    public void Job19_SplashTapResultReaderAndCreditsFollowers()
+    {
+        Load("Splash");
+        Host.SetMouse(true, new Vector3(540, 960, 0)); // ClickToChangeScene
+        Host.Frame();
+        Host.SetMouse(false, new Vector3(540, 960, 0));
+        Assert.Equal("LaneTest", Host.LoadedLevelName);
+        Load("Result");
+        Run("wait 0.1");
+        var reader = Host.FindAll<ImageReader>()[0]; // ImageReader: premultiplied copy
+        Color source = reader.sourceTexture.GetPixels()[0], output = reader.outputTexture.GetPixels()[0];
+        Assert.Equal(source.r * source.a, output.r, 3);
+        Load("Credits");
+        Transform balloon = Host.FindAll<Test>()[0].transform;
+        Vector3 start = balloon.localPosition;
+        Run("wait 2");
+        Assert.NotEqual(start, balloon.localPosition); // Test: floats along its path
+        Transform camera = Camera.main.transform, runner = Host.Find("CreditsRunner").transform; // SmoothFollow
+        Assert.Equal(8f, runner.position.z - camera.position.z, 0);
+    }
+}

@@ -1,0 +1,271 @@
+// The rules of the run (bars, speed, lanes, the runner) and of the result screen, checked in the
+// example's scenes; the slips mended in issue 7 each have a test here that fails on the old code.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Grid = CollectibleComponent.CollectibleGridType;
+
+public class RunRuleTests : GameTest
+{
+    static void Menu(bool tutorial = false)
+    {
+        PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, tutorial ? 1 : 0);
+        Load("LaneTest");
+        Run("wait 4");
+    }
+
+    static Avatar StartRun()
+    {
+        Menu();
+        Run("click ButtonPlay\nwait 3.5"); // the runner takes lane keys 3 s after the start
+        Assert.True(GameManager.avatar.enabled && GameManager.isStartCountTime);
+        return GameManager.avatar;
+    }
+
+    static bool FramesUntil(Func<bool> done, int max = 1200)
+    {
+        for (int i = 0; i < max && !done(); i++) Host.Frame();
+        return done();
+    }
+
+    [Fact]
+    public void MultiplierRisesEvery8BarPointsAndFreezesAtTheMaximum()
+    {
+        Menu();
+        foreach (var (bar, multiplier) in new[] { (7u, 1u), (8u, 2u), (16u, 3u), (784u, 99u) })
+        {
+            GameManager.BarMultiplier = bar;
+            Assert.Equal(multiplier, GameManager.multiplier);
+        }
+        GameManager.BarMultiplier = 800; // at x99 further writes are ignored
+        Assert.Equal(784u, GameManager.BarMultiplier);
+        Assert.Equal(99u, GameManager.multiplier);
+    }
+
+    [Fact]
+    public void MultiplierBarShowsTheShareOfEachEightAndClearsWhenFull()
+    {
+        Menu();
+        UIIngameManager hud = UIIngameManager.Instance;
+        GameManager.BarMultiplier = 12;
+        Run("wait 1");
+        Assert.Equal(0.5f, hud.barMultiplier.fillAmount, 3);
+        Assert.Equal("x2", hud.labelMultiplier.text);
+        GameManager.BarMultiplier = 16;
+        Run("wait 1");
+        Assert.Equal(0f, hud.barMultiplier.fillAmount);
+        Assert.Equal("x3", hud.labelMultiplier.text);
+    }
+
+    [Fact]
+    public void AspirationBarFillsEasedAndIsFullAtTheLimitOutsideTurns()
+    {
+        Menu();
+        GameManager.BarAspiration = 100;
+        Assert.Equal(0.75f, UIIngameManager.Instance.barAspiration.value, 3);
+        GameManager.BarAspiration = 199;
+        Assert.False(GameManager.IsFullBar());
+        GameManager.BarAspiration = 200;
+        Assert.True(GameManager.IsFullBar());
+        GameManager.isWaitingForTurn = true;
+        Assert.False(GameManager.IsFullBar());
+        GameManager.PercentageTimeShowJ = 0.25f;
+        Assert.Equal(150u, GameManager.BarAspiration);
+    }
+
+    [Fact]
+    public void EachFinishedBonusRaisesTheBarLimitBy50UpTo450()
+    {
+        StartRun();
+        foreach (var (before, after) in new[] { (200u, 250u), (400u, 450u), (450u, 450u) })
+        {
+            GameConfig.barAspirationLimit = before;
+            GameManager.IsLanlaViaWActive = true;
+            GameManager.IsLanlaViaWActive = false;
+            Assert.Equal(after, GameConfig.barAspirationLimit);
+        }
+    }
+
+    // Issue 7, slip 2: the speed-up stops once timeScale reaches speedIncreaseMax.
+    [Fact]
+    public void SpeedUpStopsAtSpeedIncreaseMax()
+    {
+        Menu();
+        GameConfig.speedIncrease = 0.1f;
+        GameConfig.speedIncreaseTime = 0.5f;
+        GameConfig.speedIncreaseMax = 1.25f;
+        GameManager.isStartCountTime = true;
+        Run("wait 6");
+        Assert.Equal(1.3f, Time.timeScale, 3); // 1.2 < 1.25 takes one more step, then no more
+    }
+
+    [Fact]
+    public void EveryGeneratedRowHasAPassableColumnAndNoPitWhereTheThemeForbidsIt()
+    {
+        Menu();
+        LaneGenerator generator = LaneGenerator.Instance;
+        generator.Invoke("SetDifficultyHard", 0); // the long lanes and traffic too
+        Host.Frame();
+        generator.unPassableChance = 100;
+        ThemeManager.instance.activeTheme.enablePit = false;
+        int blocked = 0;
+        for (int row = 0; row < 40; row++)
+        {
+            generator.GenerateLanes(true, false, false);
+            Assert.Contains(generator.currentLanes, lane => lane.isPassable);
+            Assert.DoesNotContain(generator.currentLanes, lane => lane.isPit);
+            blocked += generator.currentLanes.Count(lane => !lane.isPassable);
+        }
+        Assert.True(blocked > 40);
+    }
+
+    // Issue 7, slip 3: on an unpassable lane the coin path leaving it reads each grid's own type.
+    // Here grid 0 has no room and the rest takes jump items (always placed in a special stretch).
+    [Fact]
+    public void CoinPathOffAnUnpassableLaneUsesEachGridsType()
+    {
+        Menu();
+        LaneGenerator generator = LaneGenerator.Instance;
+        generator.isSpecialLane = true;
+        bool placed = false;
+        for (int attempt = 0; attempt < 8 && !placed; attempt++)
+        {
+            LaneComponent blocked = generator.currentLanes[1];
+            blocked.isPassable = false;
+            Grid[] types = blocked.collectibleComponent.gridTypes;
+            for (int i = 0; i < types.Length; i++) types[i] = i == 0 ? Grid.NOT_AVAILABLE : Grid.JUMPABLE;
+            generator.collectibleLane = blocked;
+            generator.collectibleGrid = 0;
+            generator.GenerateLanes(false, true, false);
+            Run("wait 2");
+            Transform items = blocked.collectiblesContainer.transform;
+            Assert.DoesNotContain(Host.Objects(), go => go.transform.parent == items && go.transform.localPosition.z < 1);
+            placed = Host.Objects().Any(go => go.transform.parent == items && go.name == "Item Jump");
+        }
+        Assert.True(placed);
+    }
+
+    // The box appears beside the running (or strafing) runner; the next physics step reports the
+    // hit. Within 30 degrees of ahead kills; a side hit bounces a strafing runner back to its lane
+    // and kills one that is not strafing; a contact under 20% of the body's height is ignored; a
+    // deadly obstacle kills from any side.
+    [Theory]
+    [InlineData("Front Obstacle", "ahead", "", "dead")]
+    [InlineData("Front Obstacle", "right", "Right", "bounced")]
+    [InlineData("Front Obstacle", "left", "Left", "bounced")]
+    [InlineData("Front Obstacle", "right", "", "dead")]
+    [InlineData("Front Obstacle", "low", "", "running")]
+    [InlineData("Deadly Obstacle", "right", "Right", "dead")]
+    public void HitAngleDecidesBetweenDeathAndBounce(string tag, string side, string strafe, string outcome)
+    {
+        Avatar runner = StartRun();
+        LaneComponent lane = runner.m_currLane;
+        if (strafe != "") Run("key " + strafe);
+        Vector3 p = runner.transform.position;
+        var box = new GameObject("Hazard");
+        box.tag = tag;
+        box.layer = GameManager.LYR_OBSTACLE;
+        var collider = box.AddComponent<BoxCollider>();
+        collider.size = side == "low" ? new Vector3(0.6f, 0.3f, 0.6f) : new Vector3(0.6f, 2f, 0.6f);
+        box.transform.position = p + (side == "right" ? new Vector3(0.45f, 1, 0) : side == "left" ? new Vector3(-0.45f, 1, 0)
+            : side == "low" ? new Vector3(0, 0.2f, 0.45f) : new Vector3(0, 1, 0.45f));
+        if (tag == "Deadly Obstacle") box.AddComponent<Obstacle>();
+
+        Host.RunFrames(2);
+
+        Assert.Equal(outcome != "dead", runner.m_isAlive);
+        if (outcome != "dead") Assert.Same(lane, runner.m_currLane);
+        if (outcome == "bounced") Assert.True(runner.m_audioSourceDieBump.isPlaying);
+    }
+
+    // Issue 7, slip 1: the game's own marks (17, 47, 77, 107, 137, 167) prompt jump, jump, slide,
+    // slide, right, left, each pausing the run on the frame that reaches the mark.
+    [Fact]
+    public void TutorialPromptsComeAtTheMarksInOrder()
+    {
+        var fresh = new GameObject("Fresh");
+        fresh.SetActive(false);
+        float[] marks = fresh.AddComponent<Avatar>().m_distanceTutorial;
+        Menu(tutorial: true);
+        GameManager.avatar.m_distanceTutorial = marks;
+        GameManager.IsLanlaViaWActive = true; // obstacles do not kill: only the prompts matter here
+        Run("click ButtonPlay");
+        var prompts = new[] { ("Swipe up to jump", "Jump"), ("Swipe up to jump", "Jump"), ("Swipe down to slide", "Slide"),
+            ("Swipe down to slide", "Slide"), ("Swipe right", "Right"), ("Swipe left", "Left") };
+        float[] expected = { 17, 47, 77, 107, 137, 167 };
+        for (int i = 0; i < prompts.Length; i++)
+        {
+            Assert.True(FramesUntil(() => Time.timeScale == 0), "no prompt " + i);
+            Assert.InRange(GameManager.runDistance, expected[i], expected[i] + 0.2f); // within this frame's step
+            Host.Frame();
+            Assert.Contains("label LabelTutorial: " + prompts[i].Item1, Screen());
+            Run("key " + prompts[i].Item2 + "\nwait 0.1");
+            Assert.NotEqual(0f, Time.timeScale);
+        }
+        Assert.False(GameManager.IsTutorial);
+    }
+
+    // Issue 7, slip 4: the last step of a curve is cut by the overshoot, so the turn totals 90
+    // degrees and the runner leaves the curve on the next lane's line. A high speed makes each
+    // step turn about 6 degrees, so a wrong last step shows.
+    [Fact]
+    public void CurveEndsOnTheNextLanesLine()
+    {
+        Avatar runner = StartRun();
+        LaneGenerator generator = LaneGenerator.Instance;
+        GameObject[] empty = { generator.emptyLanePrefabs };
+        generator.passableLanePrefabs = new[] { empty, empty, empty };
+        GameManager.IsLanlaViaWActive = true; // nothing kills on the way
+        generator.isGenerateTurn = true;
+        Run("key Right");
+        Assert.True(FramesUntil(() => runner.m_currLane.isCurveLane), runner.m_currLane.name + " " + runner.transform.position + " " + runner.m_isAlive);
+        Assert.True(runner.m_currLane.isCurveRight);
+        runner.m_runSpeed = 200;
+        Assert.True(FramesUntil(() => !runner.m_currLane.isCurveLane, 60));
+        LaneComponent next = runner.m_currLane;
+        Vector3 off = runner.transform.position - next.transform.position;
+        Vector3 r = next.transform.right;
+        Assert.Equal(0f, off.x * r.x + off.y * r.y + off.z * r.z, 2);
+    }
+
+    // Issue 7, slip 5: the glow waits m_delayShine seconds before it fades in.
+    [Fact]
+    public void ShineWaitsItsDelayBeforeFadingIn()
+    {
+        var go = new GameObject("Shine");
+        go.SetActive(false);
+        var shine = go.AddComponent<Shine>();
+        shine.m_spriteRenderer = go.AddComponent<SpriteRenderer>();
+        shine.m_delayShine = 3;
+        go.SetActive(true);
+        Host.RunSeconds(2.9f);
+        Assert.Equal(0f, shine.m_spriteRenderer.color.a);
+        Host.RunSeconds(0.3f);
+        Assert.True(shine.m_spriteRenderer.color.a > 0);
+    }
+
+    // After a bonus, a stored snap may be shared blended only while its theme is not flagged shared;
+    // a new capture clears every flag.
+    [Theory]
+    [InlineData(0, true)]
+    [InlineData(1, false)]
+    public void SharedPhotoFlagsDecideWhetherTheBlendedPhotoIsShared(int sharedFlag, bool photoShare)
+    {
+        GameManager.isJokowiShowed = true;
+        PlayerPrefs.SetInt("theme_idx", 3);
+        PlayerPrefs.SetInt("shared_2", sharedFlag);
+        PlayerPrefs.SetInt("shared_4", 1);
+        var snap = new Texture2D(4, 4);
+        File.WriteAllBytes(DataPath + UIResultManager.PHOTO_PATH, snap.EncodeToPNG());
+        Load("Result");
+        Host.Frame();
+        UIResultManager result = Host.FindAll<UIResultManager>()[0];
+        Assert.Equal(2, result.selectedIdx);
+        Assert.Equal(photoShare, result.isPhotoShare);
+
+        result.resetSharedPhoto(); // what a new capture does first
+        Assert.All(Enumerable.Range(0, 5), i => Assert.True(result.hasSharePhoto(i)));
+    }
+}
