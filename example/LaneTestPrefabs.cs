@@ -262,9 +262,9 @@ public static partial class LaneTestScene
         generator.laneComponentMediumPrefabs = medium.ToArray();
         generator.laneComponentPrefabs = hard.ToArray();
 
-        // Tutorial: two jumps, two slides, then walls that make the runner go right, then left
-        // (the runner's m_distanceTutorial marks are set 8 units before each).
-        var tutorial = new[] { "JJJ", "JJJ", "SSS", "SSS", "WW-", "--W" };
+        // Tutorial: a jump, two slides, then walls that make the runner go right, then left, each at z 24.5 of
+        // the lane, 6.5 units ahead of the runner at the runner's next m_distanceTutorial mark.
+        var tutorial = new[] { "JJJ", "SSS", "SSS", "WW-", "--W", "---" };
         generator.tutorialLanesSet = new LaneGenerator.LaneSet[tutorial.Length];
         for (int s = 0; s < tutorial.Length; s++)
         {
@@ -274,7 +274,7 @@ public static partial class LaneTestScene
                 char k = tutorial[s][i];
                 var kind = k == 'J' ? Kind.Jump : k == 'S' ? Kind.Slide : Kind.Wall;
                 lanes[i] = Prefab(k == '-' ? Lane("Tutorial " + s + "-" + i, "LMR", true)
-                    : Lane("Tutorial " + s + "-" + i, "LMR", k != 'W', false, false, (kind == Kind.Wall ? 15.5f : 12.5f, kind)));
+                    : Lane("Tutorial " + s + "-" + i, "LMR", k != 'W', false, false, (24.5f, kind)));
             }
             generator.tutorialLanesSet[s] = new LaneGenerator.LaneSet { lanes = lanes };
         }

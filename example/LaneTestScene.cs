@@ -196,8 +196,6 @@ public static partial class LaneTestScene
         avatar.m_themeManager = themes;
         avatar.m_currLane = generator.currentLanes[1];
         avatar.m_gender = gender;
-        // Ascending, 8 units before each tutorial obstacle (the runner starts 1 unit into the first lane).
-        avatar.m_distanceTutorial = new float[] { 33, 63, 96, 126, 156, 186 };
 
         select.m_laneGenerator = generator;
         select.m_shineScript = shine;

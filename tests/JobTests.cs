@@ -89,6 +89,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job03_MenuChoosesRunnerBySwipeKeyAndButtonAndSavesIt()
     {
+        PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, 0); // the first prompt (at 2.9 s) would stop the clock
         Load("LaneTest");
         Run("wait 2\nswipe left\nwait 1");
         Assert.Equal("Runner Female", GameManager.avatar.name);
