@@ -91,4 +91,4 @@ public class TWResult
     internal TWResult(string data) { this.data = data; }
 }
 
-public enum InstaErrorCode { NO_APPLICATION_INSTALLED = 1, USER_CANCELLED = 2, SYSTEM_PERMISSIONS_DENIED = 3, INTERNAL_EXCEPTION = 4 }
+public enum InstaErrorCode { }

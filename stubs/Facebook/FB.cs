@@ -11,7 +11,7 @@ namespace Facebook
     public delegate void HideUnityDelegate(bool isGameShown);
     public delegate void FacebookDelegate(FBResult result);
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { POST }
 }
 
 public class FBResult
@@ -49,7 +49,7 @@ public static class FB
     public static void API(string query, Facebook.HttpMethod method, Facebook.FacebookDelegate callback, WWWForm formData)
     {
         if (!IsLoggedIn) { Answer(callback, null, "not logged in"); return; }
-        if (query != "me/photos" || method != Facebook.HttpMethod.POST || formData == null)
+        if (query != "me/photos" || formData == null)
         {
             Answer(callback, null, "the stand-in does not know " + method + " " + query);
             return;

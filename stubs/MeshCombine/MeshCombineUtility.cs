@@ -4,7 +4,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class MeshCombineUtility
+public static class MeshCombineUtility
 {
     public struct MeshInstance
     {

@@ -8,7 +8,7 @@ public abstract class UITweener : MonoBehaviour
 {
     public float delay;
     public float duration = 1f;
-    public bool ignoreTimeScale = true;
+    internal bool ignoreTimeScale = true;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     float mFactor;

@@ -11,8 +11,8 @@ public class UIWidget : MonoBehaviour
     [SerializeField] Transform mAnchor;
 
     public float alpha { get { return mAlpha; } set { mAlpha = value; } }
-    public int width { get { return mWidth; } set { mWidth = value; } }
-    public int height { get { return mHeight; } set { mHeight = value; } }
+    public int width { get { return mWidth; } }
+    public int height { get { return mHeight; } }
     public virtual Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
 
     public void SetDimensions(int w, int h)
@@ -30,7 +30,7 @@ public class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
-    public enum Type { Simple, Filled }
+    public enum Type { Filled = 1 }
 
     /// <summary>Filled sprites show fillAmount (the example's screen prints those).</summary>
     public Type type;

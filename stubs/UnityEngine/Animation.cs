@@ -18,7 +18,7 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public float length { get; set; } = 1f;
+        internal float length = 1f;
     }
 
     public class AnimationState
@@ -29,6 +29,8 @@ namespace UnityEngine
         internal string name;
         internal float length;
         internal bool playing;
+
+        internal AnimationState() { }
 
         internal AnimationState Copy() =>
             new AnimationState { speed = speed, wrapMode = wrapMode, name = name, length = length };

@@ -31,7 +31,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         NotEditable = 8,
         HideAndDontSave = 13,
     }

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; set; } = 1f;
+        internal float length = 1f;
     }
 
     public class AudioSource : Behaviour

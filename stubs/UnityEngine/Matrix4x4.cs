@@ -24,7 +24,8 @@ namespace UnityEngine
                 m00 = r.x, m10 = r.y, m20 = r.z,
                 m01 = u.x, m11 = u.y, m21 = u.z,
                 m02 = f.x, m12 = f.y, m22 = f.z,
-                m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1,
+                m03 = pos.x, m13 = pos.y, m23 = pos.z,
+                m30 = 0, m31 = 0, m32 = 0, m33 = 1,
             };
         }
 

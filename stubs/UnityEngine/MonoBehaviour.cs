@@ -53,6 +53,8 @@ namespace UnityEngine
         float at;
         Coroutine wait;
 
+        internal Coroutine() { }
+
         internal bool Ready(bool endOfFrame)
         {
             if (done) return false;

@@ -19,7 +19,7 @@ namespace UnityEngine
             set { if (this is Component c && c.go != null) c.go.name = value; else objName = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
+        public HideFlags hideFlags { get; internal set; }
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
@@ -96,7 +96,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f) =>
-            (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly && !f.IsLiteral;
+            (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && !f.IsLiteral;
 
         static bool TryCopy(object v, Dictionary<Object, Object> map, int depth, out object copy)
         {
@@ -126,7 +126,7 @@ namespace UnityEngine
                 copy = nl;
                 return true;
             }
-            if (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System"))
+            if (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System"))
             {
                 object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
                     ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);

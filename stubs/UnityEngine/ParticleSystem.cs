@@ -4,7 +4,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool loop = true;
-        public bool isPlaying { get; private set; }
+        internal bool isPlaying { get; private set; }
         internal float duration = 5f, elapsed;
         internal int emitted;
 

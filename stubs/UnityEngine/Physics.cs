@@ -45,7 +45,7 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         public float height = 2f;
-        public int direction = 1;
+        internal int direction = 1;
         internal override Vector3 LocalCenter => center;
 
         // The capsule's bounding box: its height along `direction` (never below the diameter), the diameter across.
@@ -62,7 +62,6 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2,
         FreezePositionY = 4,
         FreezePositionZ = 8,
@@ -84,6 +83,7 @@ namespace UnityEngine
 
     public class Collision
     {
+        internal Collision() { }
         public GameObject gameObject { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
     }
@@ -91,8 +91,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
     }
 
     // An oriented box: centre, three half-axis vectors and the half-size of its axis-aligned bounds, in world space.
@@ -328,7 +326,7 @@ namespace UnityEngine
                 float t = c.WorldBox().Ray(origin, dir);
                 if (t < 0 || t > distance || t >= best) continue;
                 best = t;
-                hitInfo = new RaycastHit { point = origin + dir * t, distance = t, collider = c };
+                hitInfo = new RaycastHit { point = origin + dir * t };
             }
             return best <= distance;
         }

@@ -23,7 +23,6 @@ namespace UnityEngine
         public Material[] sharedMaterials
         {
             get => (Material[])materials.Clone();
-            set => materials = value == null ? new Material[0] : (Material[])value.Clone();
         }
     }
 

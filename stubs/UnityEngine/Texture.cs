@@ -15,6 +15,7 @@ namespace UnityEngine
     public class Texture : Object
     {
         internal int w, h;
+        internal Texture() { }
         public int width => w;
         public int height => h;
     }
@@ -153,7 +154,7 @@ namespace UnityEngine
             h = requestedHeight;
         }
 
-        public bool isPlaying { get; private set; }
+        internal bool isPlaying { get; private set; }
 
         public void Play()
         {

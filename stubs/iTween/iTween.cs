@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInExpo, easeOutExpo, easeInOutExpo }
+    public enum EaseType { linear, easeInExpo, easeOutExpo }
 
     enum Kind { Move, Value, Audio }
 
@@ -184,10 +184,7 @@ public class iTween : MonoBehaviour
         {
             case EaseType.linear: return t;
             case EaseType.easeInExpo: return t >= 1f ? 1f : MathF.Pow(2f, 10f * (t - 1f));
-            case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - MathF.Pow(2f, -10f * t);
-            default:
-                if (t >= 1f) return 1f;
-                return t < 0.5f ? 0.5f * MathF.Pow(2f, 10f * (2f * t - 1f)) : 0.5f * (2f - MathF.Pow(2f, -10f * (2f * t - 1f)));
+            default: return t >= 1f ? 1f : 1f - MathF.Pow(2f, -10f * t);
         }
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class iTweenEvent : MonoBehaviour
 {
-    public enum TweenType { MoveTo, ValueTo, AudioTo }
+    public enum TweenType { MoveTo, AudioTo }
 
     /// <summary>One inspector value; references to objects are remapped by Instantiate.</summary>
     [Serializable]
@@ -51,7 +51,6 @@ public class iTweenEvent : MonoBehaviour
         switch (type)
         {
             case TweenType.MoveTo: iTween.MoveTo(gameObject, args); break;
-            case TweenType.ValueTo: iTween.ValueTo(gameObject, args); break;
             case TweenType.AudioTo: iTween.AudioTo(gameObject, args); break;
         }
     }
