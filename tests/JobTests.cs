@@ -142,7 +142,10 @@ public class JobTests : GameTest
         float z = runner.transform.position.z;
         Assert.True(z > 80);
         Assert.Contains(Host.FindAll<LaneComponent>(), l => l.transform.position.z > z + 30);
-        Assert.Contains(Host.FindAll<EnvironmentComponent>(), e => e.transform.position.z > z);
+        Assert.Contains(Host.FindAll<EnvironmentComponent>(), e => e.transform.position.z > z
+            && e.GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith("building_")) == 6
+            && e.GetComponentsInChildren<Transform>().Count(t => t.name == "sideBox1") == 2); // six buildings, two side walls
+        Assert.Contains(Host.FindAll<Obstacle>(), o => o.transform.position.z > z && o.transform.parent.GetComponent<ObstacleTemplate>() != null);
         Assert.True(Time.timeScale > 1f);
         Assert.True(GameManager.score >= GameManager.runDistance && GameManager.runDistance > 80);
         Assert.True(Shows("label LabelScore: " + UIIngameManager.formatNumber((int)GameManager.score)));
@@ -168,6 +171,11 @@ public class JobTests : GameTest
         Assert.True(runner.m_isAlive);
         Assert.Same(middle, runner.m_currLane);
         Assert.Equal(0f, runner.transform.position.x, 2);
+        Hazard(runner, 0.9f, 1.5f, new Vector3(0.6f, 3, 4)); // and the mirror: a hit on the right
+        Run("key Right\nwait 1");
+        Assert.True(runner.m_isAlive);
+        Assert.Same(middle, runner.m_currLane);
+        Assert.Equal(0f, runner.transform.position.x, 2);
     }
 
     [Fact]
@@ -183,7 +191,8 @@ public class JobTests : GameTest
         Assert.True(coins.All(c => c == null));
         Assert.True(GameManager.BarAspiration >= 2);
         Assert.Equal(100f * GameManager.BarAspiration, GameManager.score - GameManager.runDistance, 1);
-        Assert.True(Host.FindAll<UISlider>()[0].value > 0);
+        float p = GameManager.BarAspiration / (float)GameConfig.barAspirationLimit; // the bar eases: p + p(1 - p)
+        Assert.Equal(p + p * (1 - p), Host.FindAll<UISlider>()[0].value, 4);
         Assert.Contains(Host.FindAll<AudioSource>(), s => s.gameObject.name == "One shot audio" && s.clip.name == "coin 1");
     }
 
@@ -198,6 +207,7 @@ public class JobTests : GameTest
         Assert.Equal(8u, GameManager.BarMultiplier);
         Assert.Equal(2u, GameManager.multiplier);
         Assert.Equal(GameManager.holderLeft, supporter.transform.parent);
+        Assert.Equal(supporter.GetComponent<CollectibleSpecial>().m_showPos.y, supporter.transform.localPosition.y, 3); // risen
         Assert.True(Shows("label LabelMultiplier: x2"));
         Assert.Contains(new[] { "wave_left", "show" }, supporter.GetComponent<Animation>().IsPlaying); // NPCAnimXar
     }
@@ -260,6 +270,16 @@ public class JobTests : GameTest
     }
 
     [Fact]
+    public void Job12_PitFallKills()
+    {
+        Avatar runner = StartRun();
+        runner.m_currLane.neighborFront.IsPit = true; // the lane ahead keeps only its thin pit edge
+        RunUntil(() => !runner.m_isAlive, 10);
+        Assert.False(runner.m_isAlive);
+        Assert.Contains("event_id=\"Die:Pit:True\"", Capture(GA_Queue.ForceSubmit));
+    }
+
+    [Fact]
     public void Job13_TutorialPromptsPauseUntilTheMatchingInput()
     {
         Load("LaneTest");
@@ -287,8 +307,10 @@ public class JobTests : GameTest
         Run("click ButtonPause\nwait 1");
         float score = GameManager.score;
         Assert.Equal(0f, Time.timeScale);
-        Run("click ButtonSFXOn\nwait 1");
+        Run("click ButtonBGMOn\nclick ButtonSFXOn\nwait 1");
         Assert.Equal(score, GameManager.score);
+        Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_BGM, 0));
+        Assert.False(GameManager.audioManager.m_audioSourceBGM.isPlaying);
         Assert.Equal(1, PlayerPrefs.GetInt(GameManager.KEY_SFX, 0));
         Assert.Equal(0f, GameManager.avatar.m_audioSourceJump.volume);
         Run("click ButtonResume\nwait 1");
@@ -306,7 +328,8 @@ public class JobTests : GameTest
     {
         string camera = Path.Combine(DataPath, "camera.png");
         var frame = new Texture2D(640, 480);
-        frame.SetPixels(Enumerable.Repeat(new Color(0, 0, 1, 1), 640 * 480).ToArray());
+        // left half red, right half blue: turned a quarter clockwise and cropped from the middle up, only blue is left
+        frame.SetPixels(Enumerable.Range(0, 640 * 480).Select(i => i % 640 < 320 ? new Color(1, 0, 0, 1) : new Color(0, 0, 1, 1)).ToArray());
         File.WriteAllBytes(camera, frame.EncodeToPNG());
         Environment.SetEnvironmentVariable("RUNNER_CAMERA_PNG", camera);
         try
@@ -320,6 +343,8 @@ public class JobTests : GameTest
             Assert.True(Shows("label LabelTakePhoto: Take photo"));
             Run("click ButtonTakePhoto\nwait 0.2\nclick ButtonCapture\nwait 0.2");
             Assert.True(File.Exists(DataPath + "/Snap.png"));
+            Color[] snap = ReadPng(DataPath + "/Snap.png").GetPixels();
+            Assert.Equal(0, snap.Count(c => !c.Equals(new Color(0, 0, 1, 1)))); // all blue
             Assert.True(Shows("label LabelScore: 1.234") && Shows("label LabelBest: 5.000") && Shows("texture Picture: 96x72"));
             Texture2D picture = Resources.Load<Texture2D>("result_photo_4");
             Run("click ButtonShareNative");
@@ -365,8 +390,16 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job18_FacebookPostUploadsTheSavedSnapBlend()
+    public void Job18_FacebookPostsTheScoreOrUploadsTheSavedSnapBlend()
     {
+        GameManager.score = 1234; // no snap yet: a score post
+        Load("Result");
+        GameManager.avatar = Host.Find("Female").GetComponent<Avatar>();
+        Run("wait 0.2");
+        string post = Capture(() => Run("click ButtonPostFacebook\nwait 0.1"));
+        Assert.Contains("[Facebook] feed ", post);
+        Assert.Contains("caption=\"Saya berhasil mendapatkan 1234 poin optimis\"", post);
+        Assert.True(Shows("button ButtonPostFacebook: disabled"));
         var snap = new Texture2D(320, 320);
         snap.SetPixels(Enumerable.Repeat(new Color(1, 0, 0, 1), 320 * 320).ToArray());
         File.WriteAllBytes(DataPath + "/Snap.png", snap.EncodeToPNG());
