@@ -449,16 +449,26 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_FloodThemeLaysGroundCoverChain()
+    public void Job19_FloodThemeLaysGroundCoverChainAndItsSupportersWatchTheRunner()
     {
         PlayerPrefs.SetInt("theme_idx", 2); // the flood theme, as saved by the last bonus
-        StartRun();
+        Avatar runner = StartRun();
         GroundCover first = EnvironmentGenerator.Instance.firstGroundCover;
         Assert.Equal(GameManager.TAG_GROUND_COVER, first.gameObject.tag);
         Assert.Equal(8, first.gameObject.layer);
         Assert.Equal("Water Start(Clone)", first.visual.name);
         Assert.Equal("Water(Clone)", first.nextCover.visual.name);
         Assert.Same(first, first.nextCover.prevCover);
+        // NPCAnimGeneral: in a bonus a tagged supporter facing back (as a barricade's) waves once passed
+        // and keeps turning to face the runner.
+        GameManager.IsLanlaViaWActive = true;
+        var supporter = UnityEngine.Object.Instantiate(ThemeManager.instance.activeTheme.npc[0],
+            runner.transform.position + new Vector3(-1, 0, 6), Quaternion.LookRotation(Vector3.back)) as GameObject;
+        supporter.GetComponent<CollectibleSpecial>().m_isSpecialTagging = true;
+        Run("wait 1.5");
+        Assert.True(supporter.GetComponent<Animation>().IsPlaying("wave_left"));
+        Vector3 toRunner = runner.transform.position - supporter.transform.position;
+        Assert.True(Vector3.Angle(supporter.transform.forward, new Vector3(toRunner.x, 0, toRunner.z)) < 1f);
     }
 
     [Fact]

@@ -121,6 +121,31 @@ public class RunRuleTests : GameTest
         Assert.True(blocked > 40);
     }
 
+    // Job 6: Play schedules medium after easyTimeSpan and hard after easyTimeSpan + mediumTimeSpan of
+    // scaled time (read at Play, so shortened here as in the inspector); each switch changes the set the
+    // lanes are then drawn from (medium adds three lanes, hard two more).
+    [Fact]
+    public void DifficultyTurnsMediumThenHardOnTimeAndLaterLanesUseTheNewSet()
+    {
+        Menu();
+        LaneGenerator generator = LaneGenerator.Instance;
+        generator.easyTimeSpan = 4;
+        generator.mediumTimeSpan = 3;
+        GameManager.IsLanlaViaWActive = true; // nothing kills and no turns on the way
+        Run("click ButtonPlay");
+        float start = Time.time;
+        bool InSet(string lane) => generator.passableLanePrefabs.Concat(generator.unPassableLanePrefabs).Any(set => set.Any(p => p.name == lane));
+        bool Spawned(string lane) => Host.FindAll<LaneComponent>().Any(l => l.name.EndsWith(" - " + lane));
+        foreach (var (at, lanes) in new[] { (4f, new[] { "Jump Slide", "Wires", "Long" }), (7f, new[] { "Traffic", "Long Block" }) })
+        {
+            Assert.True(FramesUntil(() => Time.time >= start + at - 0.05f));
+            Assert.DoesNotContain(lanes, lane => InSet(lane) || Spawned(lane));
+            Host.RunFrames(4);
+            Assert.True(lanes.All(InSet));
+            Assert.True(FramesUntil(() => lanes.Any(Spawned)));
+        }
+    }
+
     // Issue 7, slip 3: on an unpassable lane the coin path leaving it reads each grid's own type.
     // Here grid 0 has no room and the rest takes jump items (always placed in a special stretch).
     [Fact]
@@ -217,7 +242,7 @@ public class RunRuleTests : GameTest
         LaneGenerator generator = LaneGenerator.Instance;
         GameObject[] empty = { generator.emptyLanePrefabs };
         generator.passableLanePrefabs = new[] { empty, empty, empty };
-        GameManager.IsLanlaViaWActive = true; // nothing kills on the way
+        GameManager.IsLanlaViaWActive = true; // nothing kills and no turns on the way
         generator.isGenerateTurn = true;
         Run("key Right");
         Assert.True(FramesUntil(() => runner.m_currLane.isCurveLane), runner.m_currLane.name + " " + runner.transform.position + " " + runner.m_isAlive);
