@@ -6,85 +6,19 @@ using UnityEngine;
 
 public static partial class LaneTestScene
 {
-    const int LayerGround = 10, LayerRunner = 11, LayerObstacle = 12, LayerCollectible = 13;
-
     // The hazard kinds an ObstacleTemplate asks for and an Obstacle prefab answers (ObstacleManager's flags).
     enum Kind { Jump, Slide, Wall, Vehicle, Deadly, Cone }
 
-    static Material roadMaterial, propMaterial;
     static AudioManager audioManager;
     static GameObject smokePrefab;
 
-    // ---- small helpers: objects, placeholder art, colliders, sounds, clips
-
-    static GameObject Make(string name, Transform parent = null, float x = 0, float y = 0, float z = 0)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent;
-        go.transform.localPosition = new Vector3(x, y, z);
-        return go;
-    }
-
-    static GameObject Model(string name, Transform parent = null, float x = 0, float y = 0, float z = 0, Material material = null)
-    {
-        var go = Make(name, parent, x, y, z);
-        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
-        go.AddComponent<MeshRenderer>().material = material ?? propMaterial;
-        return go;
-    }
-
     static GameObject Prefab(GameObject go) => Host.MakePrefab(go);
-
-    static BoxCollider Box(GameObject go, Vector3 center, Vector3 size, bool trigger = false)
-    {
-        var box = go.AddComponent<BoxCollider>();
-        box.center = center;
-        box.size = size;
-        box.isTrigger = trigger;
-        return box;
-    }
-
-    static AudioSource Source(GameObject go, string clip, bool loop = false)
-    {
-        var source = go.AddComponent<AudioSource>();
-        source.clip = Scenes.Sound(clip);
-        source.loop = loop;
-        return source;
-    }
-
-    static AudioClip[] Sounds(string name, int count)
-    {
-        var clips = new AudioClip[count];
-        for (int i = 0; i < count; i++) clips[i] = Scenes.Sound(name + " " + i);
-        return clips;
-    }
-
-    // An Animation holding one clip per name, in the order given.
-    static AnimationClip[] Animate(GameObject go, out Animation animation, params string[] names)
-    {
-        animation = go.AddComponent<Animation>();
-        var clips = new AnimationClip[names.Length];
-        for (int i = 0; i < names.Length; i++) animation.AddClip(clips[i] = Scenes.Clip(names[i]));
-        return clips;
-    }
-
-    static ParticleSystem Particles(string name, Transform parent, float y = 0)
-    {
-        return Make(name, parent, 0, y).AddComponent<ParticleSystem>();
-    }
 
     static LayerMask Mask(params int[] layers)
     {
         int value = 0;
         foreach (int layer in layers) value |= 1 << layer;
         return new LayerMask { value = value };
-    }
-
-    static Mesh[] Skins(string name, int count)
-    {
-        var skins = new Mesh[count];
-        for (int i = 0; i < count; i++) skins[i] = new Mesh { name = name + " skin " + i };
-        return skins;
     }
 
     // ---- obstacles
@@ -101,7 +35,7 @@ public static partial class LaneTestScene
     static GameObject ObstaclePrefab(string name, Kind kind, float height, float length, ObstacleModel model,
         bool middleLane = true, bool onlyAfterBonus = false)
     {
-        var go = Make(name);
+        var go = Scenes.Make(name);
         var obstacle = go.AddComponent<Obstacle>();
         Flags(kind, out obstacle.isJumpable, out obstacle.isSlideable, out obstacle.isMoving,
             out obstacle.isFrontHazard, out obstacle.isFullBodyHazard);
@@ -110,66 +44,52 @@ public static partial class LaneTestScene
         obstacle.obstacleModel = model;
         obstacle.isMiddleLane = middleLane;
         obstacle.onlyAfterJokowiShowed = onlyAfterBonus;
-        if (obstacle.isMoving) Source(go, name + " engine", true);
-        Model("Model", go.transform);
+        if (obstacle.isMoving) Scenes.Source(go, "engine", true);
         return Prefab(go);
     }
 
-    // ---- lanes: "Obstacles" with templates, "Visuals/part1" and "part2", the ground box
+    // ---- lanes: the shared empty lane plus its flags and obstacle templates
 
     static GameObject Lane(string name, string columns, bool passable, bool isLong = false, bool pit = false,
         params (float z, Kind kind)[] templates)
     {
-        var go = Make(name);
-        go.layer = LayerGround;
-        var lane = go.AddComponent<LaneComponent>(); // with its CollectibleComponent (RequireComponent)
+        var lane = Scenes.Lane(name, isLong);
         lane.isPassable = passable;
         lane.isLeftLane = columns.Contains("L");
         lane.isMidLane = columns.Contains("M");
         lane.isRightLane = columns.Contains("R");
-        lane.isLongLane = isLong;
         lane.isPit = pit;
-        float length = isLong ? 60 : 30;
-        Box(go, new Vector3(0, -0.05f, length / 2), new Vector3(1, 0.1f, length));
-        var obstacles = Make(LaneComponent.NAME_CONTAINER_OBSTACLES, go.transform);
+        var obstacles = lane.transform.FindChild(LaneComponent.NAME_CONTAINER_OBSTACLES);
         foreach (var (z, kind) in templates)
         {
-            var t = Make("Template " + kind, obstacles.transform, 0, 0, z);
-            t.layer = LayerObstacle;
-            var template = t.AddComponent<ObstacleTemplate>();
+            var template = Scenes.Make("Template", obstacles, 0, 0, z).AddComponent<ObstacleTemplate>();
             Flags(kind, out template.isJumpable, out template.isSlideable, out template.isMoving,
                 out template.isFrontHazard, out template.isFullBodyHazard);
         }
-        var visuals = Make(LaneComponent.NAME_CONTAINER_VISUAL, go.transform);
-        Make("part1", visuals.transform);
-        Make("part2", visuals.transform, 0, 0, 30).SetActive(isLong);
-        return go;
+        return lane.gameObject;
     }
 
     // The curve: "Lane 1" turns left, "Lane 3" turns right (19 units, LaneComponent's numbers), "Lane 2"
     // runs into a wall; one wide ground box carries the runner round either bend.
     static GameObject CurvePrefab()
     {
-        var go = Make("Curve");
-        go.layer = LayerGround;
-        Box(go, new Vector3(0, -0.05f, 11), new Vector3(44, 0.1f, 22));
+        var go = Scenes.Make("Curve");
+        go.layer = GameManager.LYR_GROUND;
+        Scenes.Box(go, new Vector3(0, -0.05f, 11), new Vector3(44, 0.1f, 22));
         for (int i = 1; i <= 3; i++)
         {
-            var laneGo = Make("Lane " + i, go.transform, i - 2);
-            laneGo.layer = LayerGround;
+            var laneGo = Scenes.Make("Lane " + i, go.transform, i - 2);
             var lane = laneGo.AddComponent<LaneComponent>();
             lane.isCurveLane = i != 2;
             lane.isCurveRight = i == 3;
             lane.isPassable = i != 2;
-            Make(LaneComponent.NAME_CONTAINER_OBSTACLES, laneGo.transform);
-            Make(LaneComponent.NAME_CONTAINER_VISUAL, laneGo.transform);
-            Model("Road", laneGo.transform, 0, 0, 0, roadMaterial);
+            Scenes.Make(LaneComponent.NAME_CONTAINER_OBSTACLES, laneGo.transform);
+            Scenes.Make(LaneComponent.NAME_CONTAINER_VISUAL, laneGo.transform);
         }
         // The dead end's wall: a front hazard the companion can smash like any template.
-        var wall = Model("Wall", go.transform.FindChild("Lane 2"), 0, 0, 10);
+        var wall = Scenes.Make("Wall", go.transform.FindChild("Lane 2"), 0, 0, 10);
         wall.tag = GameManager.TAG_HAZARD_FRONT;
-        wall.layer = LayerObstacle;
-        Box(wall, new Vector3(0, 1.5f, 0), new Vector3(1, 3, 1));
+        Scenes.Box(wall, new Vector3(0, 1.5f, 0), new Vector3(1, 3, 1));
         var template = wall.AddComponent<ObstacleTemplate>();
         template.isJumpable = false;
         template.isFrontHazard = true;
@@ -180,29 +100,27 @@ public static partial class LaneTestScene
 
     static GameObject ItemPrefab(string name, float height)
     {
-        var go = Model(name);
-        go.layer = LayerCollectible;
+        var go = Scenes.Model(name);
         go.AddComponent<Collectible>().m_audioManager = audioManager;
         go.AddComponent<RotatingObject>();
         go.AddComponent<MagneticItem>();
         go.AddComponent<LaneCurvedObject>();
-        Box(go, new Vector3(0, height, 0), new Vector3(0.6f, 0.6f, 0.6f), true);
+        Scenes.Box(go, new Vector3(0, height, 0), new Vector3(0.6f, 0.6f, 0.6f), true);
         return Prefab(go);
     }
 
+    // The particle comes from optimisParticlePrefab (CollectibleSpecial makes it when the supporter has none).
     static GameObject SupporterPrefab(string name, CollectibleSpecial.CollectibleSpecialGender gender, bool xar, GameObject particle)
     {
-        var go = Make(name);
+        var go = Scenes.Make(name);
         var special = go.AddComponent<CollectibleSpecial>();
         special.m_audioManager = audioManager;
-        special.m_audioSourceClap = Source(go, "clap");
-        special.m_audioSourceSupport = Source(go, "support");
+        special.m_audioSourceClap = Scenes.Source(go, "clap");
+        special.m_audioSourceSupport = Scenes.Source(go, "support");
         special.m_gender = gender;
         special.optimisParticlePrefab = particle;
-        special.optimisParticle = Particles("Optimis", go.transform, 1);
-        Box(go, new Vector3(0, 1, 0), new Vector3(2, 2, 1), true);
-        Model("Body", go.transform);
-        var c = Animate(go, out Animation animation, "idle", "walk", "wave_left", "wave_right", "show");
+        Scenes.Box(go, new Vector3(0, 1, 0), new Vector3(2, 2, 1), true);
+        var c = Scenes.Animate(go, out Animation animation, "idle", "walk", "wave_left", "wave_right", "show");
         if (xar)
         {
             var anim = go.AddComponent<NPCAnimXar>();
@@ -220,8 +138,7 @@ public static partial class LaneTestScene
 
     static GameObject Billboarded(string name)
     {
-        var go = Make(name);
-        go.AddComponent<SpriteRenderer>();
+        var go = Scenes.Make(name);
         go.AddComponent<Billboard>();
         return Prefab(go);
     }
@@ -243,7 +160,7 @@ public static partial class LaneTestScene
         generator.tutorialObstacles = new[] { jump, slide, wall };
 
         // Lanes: empty, passable and unpassable for each column and for all, pit, long.
-        var easy = new List<GameObject> { Prefab(Lane("Empty", "LMR", true)),
+        var easy = new List<GameObject> { Prefab(Scenes.Lane("Empty").gameObject),
             Prefab(Lane("Jump", "LMR", true, false, false, (12.5f, Kind.Jump))),
             Prefab(Lane("Slide", "LMR", true, false, false, (15.5f, Kind.Slide))),
             Prefab(Lane("Pit", "LMR", false, false, true)) };
@@ -273,39 +190,38 @@ public static partial class LaneTestScene
             {
                 char k = tutorial[s][i];
                 var kind = k == 'J' ? Kind.Jump : k == 'S' ? Kind.Slide : Kind.Wall;
-                lanes[i] = Prefab(k == '-' ? Lane("Tutorial " + s + "-" + i, "LMR", true)
-                    : Lane("Tutorial " + s + "-" + i, "LMR", k != 'W', false, false, (24.5f, kind)));
+                lanes[i] = Prefab(k == '-' ? Scenes.Lane("Tutorial").gameObject : Lane("Tutorial", "LMR", k != 'W', false, false, (24.5f, kind)));
             }
             generator.tutorialLanesSet[s] = new LaneGenerator.LaneSet { lanes = lanes };
         }
 
-        GameObject coin = ItemPrefab("Coin", 0);
+        var coin = ItemPrefab("Coin", 0);
         generator.collectiblePrefab = coin;
         generator.collectibleJumpPrefab = ItemPrefab("Coin Jump", 1.2f);
         generator.collectibleSlidePrefab = ItemPrefab("Coin Slide", 0);
 
         // Supporters: the first theme's cheer with NPCAnimXar, the others with NPCAnimGeneral.
-        var particle = Prefab(Make("Optimis"));
-        particle.AddComponent<ParticleSystem>();
+        var particle = Prefab(Scenes.Add<ParticleSystem>("Optimis").gameObject);
         var male = CollectibleSpecial.CollectibleSpecialGender.MALE;
         var female = CollectibleSpecial.CollectibleSpecialGender.FEMALE;
         GameObject[] xarNpc = { SupporterPrefab("Supporter Xar M", male, true, particle), SupporterPrefab("Supporter Xar F", female, true, particle) };
         GameObject[] npc = { SupporterPrefab("Supporter M", male, false, particle), SupporterPrefab("Supporter F", female, false, particle) };
 
-        // Environment: buildings (one with a BaligoSpawner), ornaments, road details, ground covers, back scene.
-        var baligo = Model("Building Billboard");
+        // Environment: buildings (one with a BaligoSpawner), ornaments, road details, ground covers, back scene;
+        // the parts EnvironmentComponent and CombineChildren merge have placeholder meshes.
+        var baligo = Scenes.Model("Building Billboard");
         baligo.AddComponent<BaligoSpawner>().items = new[] { Billboarded("Poster") };
-        GameObject[] buildings = { Prefab(Model("Building")), Prefab(baligo) };
-        GameObject[] flipped = { Prefab(Model("Building Flipped")) };
-        GameObject[] starts = { Prefab(Model("Building Corner")) }, ends = { Prefab(Model("Building End")) };
+        var building = Prefab(Scenes.Model("Building"));
+        GameObject[] buildings = { building, Prefab(baligo) }, plain = { building };
         var ornaments = new[] { new ThemeSet.OrnamentSet { prefabs = new[] { Billboarded("Tree") }, spawnNum = 3 },
-            new ThemeSet.OrnamentSet { prefabs = new[] { Prefab(Model("Flag")) }, spawnNum = 5, facePlayer = true, onlyAfterJokowiShowed = true } };
-        var back = Make("Back Scene");
+            new ThemeSet.OrnamentSet { prefabs = new[] { Prefab(Scenes.Model("Flag")) }, spawnNum = 5, facePlayer = true, onlyAfterJokowiShowed = true } };
+        var back = Scenes.Make("Back Scene");
         back.AddComponent<CombineChildren>();
-        for (int i = 0; i < 3; i++) Model("Skyline " + i, back.transform, 40 * (i - 1), 0, 150);
-        GameObject backScene = Prefab(back), curve = CurvePrefab(), baseEnv = Prefab(Model("Pavement"));
-        GameObject[] details = { Prefab(Model("Manhole")) }, pits = { Prefab(Model("Hole")) };
-        GameObject[] water = { Prefab(Model("Water")) }, waterStart = { Prefab(Model("Water Start")) }, waterEnd = { Prefab(Model("Water End")) };
+        for (int i = 0; i < 3; i++) Scenes.Model("Skyline " + i, back.transform, 40 * (i - 1), 0, 150);
+        GameObject backScene = Prefab(back), curve = CurvePrefab(), baseEnv = Prefab(Scenes.Model("Pavement"));
+        var road = Prefab(Scenes.Make("Road"));
+        GameObject[] details = { Prefab(Scenes.Make("Manhole")) }, pits = { Prefab(Scenes.Make("Hole")) };
+        GameObject[] water = { Prefab(Scenes.Make("Water")) }, waterStart = { Prefab(Scenes.Make("Water Start")) }, waterEnd = { Prefab(Scenes.Make("Water End")) };
         var specialLanes = new[] { new LaneGenerator.LaneSet { lanes = new[] {
             Prefab(Lane("Parade L", "L", true, false, false, (10.5f, Kind.Cone))),
             Prefab(Lane("Parade M", "M", true, false, false, (15.5f, Kind.Cone))),
@@ -314,23 +230,20 @@ public static partial class LaneTestScene
         themes.themes = new ThemeSet[5];
         for (int i = 0; i < 5; i++)
         {
-            var t = themes.themes[i] = Make("Theme " + i, themes.transform).AddComponent<ThemeSet>();
+            var t = themes.themes[i] = Scenes.Make("Theme " + i, themes.transform).AddComponent<ThemeSet>();
             t.specialLanes = i < 2 ? specialLanes : new LaneGenerator.LaneSet[0];
             t.specialObstacles = new[] { confetti };
             t.specialAmbient = Scenes.Sound("parade " + i);
             t.obstacles = obstacles;
             t.collectible = coin;
-            t.road = Prefab(Model("Road " + i, null, 0, 0, 0, roadMaterial));
+            t.road = road;
             t.pits = pits;
             t.laneCurve = curve;
             t.baseEnvironment = baseEnv;
             t.sideWalkOrnaments = ornaments;
-            t.environtmentStarts = starts;
-            t.environtmentEnds = ends;
             t.environtmentParts = buildings;
-            t.environtmentStartsFlipped = starts;
-            t.environtmentEndsFlipped = ends;
-            t.environtmentPartsFlipped = flipped;
+            t.environtmentStarts = t.environtmentEnds = t.environtmentPartsFlipped = plain;
+            t.environtmentStartsFlipped = t.environtmentEndsFlipped = plain;
             t.backScenePrefab = backScene;
             t.roadDetails = details;
             t.isFlood = i == 2;

@@ -7,10 +7,6 @@ using UnityEngine;
 
 public static class LaneTestUI
 {
-    // What the gameplay side points at (Avatar.m_uiTutorialScript, Avatar.m_uiSWindowCrack).
-    public static UITutorials Tutorials;
-    public static UISprite WindowCrack;
-
     // Stands in for the tutorial's hand picture: names the input the prompt asks for.
     class TutorialCaption : MonoBehaviour
     {
@@ -25,7 +21,8 @@ public static class LaneTestUI
         }
     }
 
-    public static void Build()
+    /// <summary>runners: the menu's male and female, then the cameos (all point at the tutorial and the crack).</summary>
+    public static void Build(LaneCurveManager curveManager, params Avatar[] runners)
     {
         var root = Scenes.Make("UI Root");
         var utilities = root.AddComponent<UIUtilityManager>();
@@ -39,42 +36,40 @@ public static class LaneTestUI
             return go;
         };
 
-        var menuGo = Scenes.Make("MainMenu", root.transform);
-        var menu = menuGo.AddComponent<UIMainMenu>();
+        var menu = Scenes.Add<UIMainMenu>("MainMenu", root.transform);
         var options = panel("PopUpOptions").AddComponent<UIPopUpOptions>();
         var pause = panel("PopUpPause").AddComponent<UIPopUpPause>();
         var inGame = panel("InGame").AddComponent<UIInGame>();
         var tutorials = panel("Tutorials").AddComponent<UITutorials>();
 
         // Main menu: the balloon fades in after a delay; the other parts slide in from where Start puts them.
-        menu.m_avatarSelectMaleScript = Host.Find("Runner Male").GetComponent<AvatarSelect>();
-        menu.m_avatarSelectFemaleScript = Host.Find("Runner Female").GetComponent<AvatarSelect>();
+        menu.m_avatarSelectMaleScript = runners[0].GetComponent<AvatarSelect>();
+        menu.m_avatarSelectFemaleScript = runners[1].GetComponent<AvatarSelect>();
         menu.m_uiInGameScript = inGame;
         menu.m_uiPUOptionsScript = options;
-        var balloon = Sprite("Balloon", menuGo.transform);
+        var balloon = Scenes.Add<UISprite>("Balloon", menu.transform);
         Scenes.Label("LabelBalloon", balloon.transform, "Choose your runner");
         menu.m_uiWBalon = balloon;
-        menu.m_uiTBalon = Fade(balloon.gameObject, 0, 1, new EventDelegate(menu, "OnAnimFadeFinishNGUI"));
+        menu.m_uiTBalon = Scenes.Fade(balloon.gameObject, 0, 1, new EventDelegate(menu, "OnAnimFadeFinishNGUI"));
         menu.m_uiTBalon.delay = 1f;
-        var top = Sprite("Top", menuGo.transform);
+        var top = Scenes.Add<UISprite>("Top", menu.transform);
         menu.m_uiWTweenTop = top;
-        menu.m_uiTTweenTop = Move(top.gameObject, V(0, 375), V(0, 0));
-        var play = Button("ButtonPlay", menuGo.transform,
-            new EventDelegate(menu.m_avatarSelectMaleScript, "OnBtnPlayClickNGUI"), new EventDelegate(menu.m_avatarSelectFemaleScript, "OnBtnPlayClickNGUI"));
-        menu.m_uiWBtnPlay = play.GetComponent<UISprite>();
-        menu.m_uiTBtnPlay = Move(play.gameObject, V(0, -654), V(0, -400), new EventDelegate(menu, "OnAnimFinishNGUI"));
-        var costume = Button("ButtonCostume", menuGo.transform, new EventDelegate(menu, "SwitchCostume"));
-        menu.m_uiWCostume = costume.GetComponent<UISprite>();
-        menu.m_uiTCostume = Move(costume.gameObject, V(350, -654), V(350, -400));
-        var footer = Sprite("Footer", menuGo.transform);
+        menu.m_uiTTweenTop = Scenes.Move(top.gameObject, 0, 375, 0, 0);
+        var play = Scenes.Button("ButtonPlay", menu.transform, menu.m_avatarSelectMaleScript, "OnBtnPlayClickNGUI");
+        play.onClick.Add(new EventDelegate(menu.m_avatarSelectFemaleScript, "OnBtnPlayClickNGUI"));
+        menu.m_uiWBtnPlay = play.gameObject.AddComponent<UISprite>();
+        menu.m_uiTBtnPlay = Scenes.Move(play.gameObject, 0, -654, 0, -400, new EventDelegate(menu, "OnAnimFinishNGUI"));
+        var costume = Scenes.Button("ButtonCostume", menu.transform, menu, "SwitchCostume");
+        menu.m_uiWCostume = costume.gameObject.AddComponent<UISprite>();
+        menu.m_uiTCostume = Scenes.Move(costume.gameObject, 350, -654, 350, -400);
+        var footer = Scenes.Add<UISprite>("Footer", menu.transform);
         menu.m_uiWFooter = footer;
-        menu.m_uiTFooter = Move(footer.gameObject, V(0, -63), V(0, 100));
-        var optionsButton = Button("ButtonOptions", top.transform, new EventDelegate(menu, "OnBtnOptionsClickNGUI"));
-        menu.m_uiWBtnOptions = optionsButton.GetComponent<UISprite>();
-        menu.m_uiBtnAll = new[] { play, costume, optionsButton,
-            Button("ButtonCredits", top.transform, new EventDelegate(menu, "OnBtnInfoClickNGUI")),
-            Button("ButtonLeft", footer.transform, new EventDelegate(menu, "OnBtnAvatarLeftClickNGUI")),
-            Button("ButtonRight", footer.transform, new EventDelegate(menu, "OnBtnAvatarRightClickNGUI")) };
+        menu.m_uiTFooter = Scenes.Move(footer.gameObject, 0, -63, 0, 100);
+        menu.m_uiBtnAll = new[] { play, costume,
+            Scenes.Button("ButtonOptions", top.transform, menu, "OnBtnOptionsClickNGUI"),
+            Scenes.Button("ButtonCredits", top.transform, menu, "OnBtnInfoClickNGUI"),
+            Scenes.Button("ButtonLeft", footer.transform, menu, "OnBtnAvatarLeftClickNGUI"),
+            Scenes.Button("ButtonRight", footer.transform, menu, "OnBtnAvatarRightClickNGUI") };
 
         // Options pop-up: a dimming backdrop and a panel that drops in from y = 870.
         options.m_uiMainMenu = menu;
@@ -90,44 +85,42 @@ public static class LaneTestUI
 
         // In-game HUD: slides down from y = 220; score, aspiration slider and multiplier bar with their effects.
         inGame.m_uiPUPauseScript = pause;
-        inGame.m_laneCurveManagerScript = Host.FindAll<LaneCurveManager>()[0];
-        var hud = Sprite("HUD", inGame.transform);
+        inGame.m_laneCurveManagerScript = curveManager;
+        var hud = Scenes.Add<UISprite>("HUD", inGame.transform);
         inGame.m_uiWInGame = hud;
-        inGame.m_uiTInGame = Move(hud.gameObject, V(0, 220), V(0, 0), new EventDelegate(inGame, "OnAnimFinish"));
-        inGame.m_uiBtnAll = new[] { Button("ButtonPause", hud.transform, new EventDelegate(inGame, "OnBtnPauseClickNGUI")) };
+        inGame.m_uiTInGame = Scenes.Move(hud.gameObject, 0, 220, 0, 0, new EventDelegate(inGame, "OnAnimFinish"));
+        inGame.m_uiBtnAll = new[] { Scenes.Button("ButtonPause", hud.transform, inGame, "OnBtnPauseClickNGUI") };
         var bars = root.AddComponent<UIIngameManager>();
         bars.labelScore = Scenes.Label("LabelScore", hud.transform, "0");
-        bars.barAspiration = Scenes.Make("BarAspiration", hud.transform).AddComponent<UISlider>();
-        bars.barAspirationEffect = Fade(Sprite("AspirationGlow", bars.barAspiration.transform).gameObject, 1, 0);
-        bars.barMultiplier = Sprite("BarMultiplier", hud.transform);
+        bars.barAspiration = Scenes.Add<UISlider>("BarAspiration", hud.transform);
+        bars.barAspirationEffect = Scenes.Fade(Scenes.Add<UISprite>("AspirationGlow", bars.barAspiration.transform).gameObject, 1, 0);
+        bars.barMultiplier = Scenes.Add<UISprite>("BarMultiplier", hud.transform);
         bars.barMultiplier.type = UISprite.Type.Filled;
         bars.barMultiplier.fillAmount = 0;
-        bars.barMultiplierEffect = Fade(Sprite("MultiplierGlow", bars.barMultiplier.transform).gameObject, 1, 0);
-        var bounce = Tween<TweenScale>(bars.barMultiplier.gameObject, 0.15f, new EventDelegate(bars, "OnAnimBounceFinishNGUI"));
-        bounce.from = Vector3.one;
+        bars.barMultiplierEffect = Scenes.Fade(Scenes.Add<UISprite>("MultiplierGlow", bars.barMultiplier.transform).gameObject, 1, 0);
+        var bounce = Scenes.Tween<TweenScale>(bars.barMultiplier.gameObject, 0.15f, new EventDelegate(bars, "OnAnimBounceFinishNGUI"));
         bounce.to = new Vector3(1.3f, 1.3f, 1f);
         bars.barMultiplierBounceEffect = bounce;
         bars.labelMultiplier = Scenes.Label("LabelMultiplier", bars.barMultiplier.transform, "x1");
 
         // Tutorial prompt: a hand that swipes one way; its own swipe detector reads the answer.
-        Tutorials = tutorials;
         tutorials.m_inputSwipeScript = tutorials.gameObject.AddComponent<InputSwipeDetector>();
-        var hand = Sprite("Hand", tutorials.transform);
+        var hand = Scenes.Add<UISprite>("Hand", tutorials.transform);
         tutorials.m_uiWHand = hand;
         var caption = tutorials.gameObject.AddComponent<TutorialCaption>();
         caption.label = Scenes.Label("LabelTutorial", tutorials.transform, "");
         caption.texts = new[] { "Swipe up to jump", "Swipe down to slide", "Swipe left", "Swipe right" };
         caption.tweens = new UITweener[] {
-            tutorials.m_uiTPSwipeUp = Move(hand.gameObject, V(0, -200), V(0, 200)),
-            tutorials.m_uiTPSwipeDown = Move(hand.gameObject, V(0, 200), V(0, -200)),
-            tutorials.m_uiTPSwipeLeft = Move(hand.gameObject, V(200, 0), V(-200, 0)),
-            tutorials.m_uiTPSwipeRight = Move(hand.gameObject, V(-200, 0), V(200, 0)) };
+            tutorials.m_uiTPSwipeUp = Scenes.Move(hand.gameObject, 0, -200, 0, 200),
+            tutorials.m_uiTPSwipeDown = Scenes.Move(hand.gameObject, 0, 200, 0, -200),
+            tutorials.m_uiTPSwipeLeft = Scenes.Move(hand.gameObject, 200, 0, -200, 0),
+            tutorials.m_uiTPSwipeRight = Scenes.Move(hand.gameObject, -200, 0, 200, 0) };
 
-        WindowCrack = Sprite("WindowCrack", root.transform);
-        foreach (var avatar in Host.FindAll<Avatar>())
+        var crack = Scenes.Add<UISprite>("WindowCrack", root.transform);
+        foreach (var runner in runners)
         {
-            avatar.m_uiTutorialScript = tutorials;
-            avatar.m_uiSWindowCrack = WindowCrack;
+            runner.m_uiTutorialScript = tutorials;
+            runner.m_uiSWindowCrack = crack;
         }
     }
 
@@ -137,16 +130,16 @@ public static class LaneTestUI
         out UITweener alphaTween, out UITweener panelTween, out GameObject bgmOn, out GameObject bgmOff,
         out GameObject sfxOn, out GameObject sfxOff, out UIButton[] all, params string[] buttons)
     {
-        alpha = Sprite("Backdrop", script.transform);
-        alphaTween = Fade(alpha.gameObject, 0, 0.7f);
-        var box = Sprite("Panel", script.transform);
-        panel = box;
-        panelTween = Move(box.gameObject, V(0, fromY), V(0, 0), new EventDelegate(script, "OnAnimFinishNGUI"));
-        Scenes.Label("LabelTitle", box.transform, title);
+        alpha = Scenes.Add<UISprite>("Backdrop", script.transform);
+        alphaTween = Scenes.Fade(alpha.gameObject, 0, 0.7f);
+        panel = Scenes.Add<UISprite>("Panel", script.transform);
+        panelTween = Scenes.Move(panel.gameObject, 0, fromY, 0, 0, new EventDelegate(script, "OnAnimFinishNGUI"));
+        Scenes.Label("LabelTitle", panel.transform, title);
         var list = new List<UIButton>();
+        Transform parent = panel.transform;
         Func<string, string, GameObject> add = (name, method) =>
         {
-            list.Add(Button(name, box.transform, new EventDelegate(script, method)));
+            list.Add(Scenes.Button(name, parent, script, method));
             return list[list.Count - 1].gameObject;
         };
         bgmOn = add("ButtonBGMOn", "OnBtnBGMClickNGUI");
@@ -156,48 +149,5 @@ public static class LaneTestUI
         foreach (string name in buttons)
             add(name, "OnBtn" + name.Substring(6) + "ClickNGUI");
         all = list.ToArray();
-    }
-
-    static UISprite Sprite(string name, Transform parent)
-    {
-        return Scenes.Add<UISprite>(name, parent);
-    }
-
-    static UIButton Button(string name, Transform parent, params EventDelegate[] onClick)
-    {
-        var button = Sprite(name, parent).gameObject.AddComponent<UIButton>();
-        button.onClick = new List<EventDelegate>(onClick);
-        return button;
-    }
-
-    // Tweens start disabled, as the scripts play them; NGUI's default of ignoring timeScale stays.
-    static T Tween<T>(GameObject go, float duration, params EventDelegate[] onFinished) where T : UITweener
-    {
-        var tween = go.AddComponent<T>();
-        tween.duration = duration;
-        tween.onFinished = new List<EventDelegate>(onFinished);
-        tween.enabled = false;
-        return tween;
-    }
-
-    static TweenAlpha Fade(GameObject go, float from, float to, params EventDelegate[] onFinished)
-    {
-        var tween = Tween<TweenAlpha>(go, 0.5f, onFinished);
-        tween.from = from;
-        tween.to = to;
-        return tween;
-    }
-
-    static TweenPosition Move(GameObject go, Vector3 from, Vector3 to, params EventDelegate[] onFinished)
-    {
-        var tween = Tween<TweenPosition>(go, 0.5f, onFinished);
-        tween.from = from;
-        tween.to = to;
-        return tween;
-    }
-
-    static Vector3 V(float x, float y)
-    {
-        return new Vector3(x, y, 0);
     }
 }
