@@ -40,23 +40,16 @@ namespace UnityEngine
     {
         // Clips are kept in a list so Instantiate copies them; a copy starts with fresh states built from them.
         internal List<AnimationClip> clips = new List<AnimationClip>();
-        Dictionary<string, AnimationState> states;
-        HashSet<AnimationState> clones;
-        Queue<AnimationState> queue;
-
-        void Init()
-        {
-            states ??= new Dictionary<string, AnimationState>();
-            clones ??= new HashSet<AnimationState>();
-            queue ??= new Queue<AnimationState>();
-        }
+        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        readonly HashSet<AnimationState> clones = new HashSet<AnimationState>();
+        readonly Queue<AnimationState> queue = new Queue<AnimationState>();
 
         // Host API: gives the Animation a clip (as the inspector's clip list does).
         public void AddClip(AnimationClip clip)
         {
             if (clip == null) return;
             if (!clips.Contains(clip)) clips.Add(clip);
-            states?.Remove(clip.name);
+            states.Remove(clip.name);
         }
 
         // A state per clip name; a name without a clip gets a state of the default length (1 s).
@@ -64,7 +57,6 @@ namespace UnityEngine
         {
             get
             {
-                Init();
                 if (states.TryGetValue(name, out AnimationState s)) return s;
                 AnimationClip clip = clips.Find(c => c != null && c.name == name);
                 return states[name] = new AnimationState { name = name, length = clip != null ? clip.length : 1f };
@@ -73,7 +65,6 @@ namespace UnityEngine
 
         List<AnimationState> Playing()
         {
-            Init();
             var list = new List<AnimationState>();
             foreach (AnimationState s in states.Values) if (s.playing) list.Add(s);
             foreach (AnimationState s in clones) if (s.playing) list.Add(s);

@@ -31,7 +31,7 @@ namespace UnityEngine
 
         public static void LoadLevel(string name)
         {
-            if (!Engine.scenes.ContainsKey(name)) throw new ArgumentException("Level '" + name + "' is not registered");
+            Engine.Scene(name);
             Engine.pendingLoad = name;
         }
 
@@ -74,7 +74,6 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width => 1080;
-        internal static int height => 1920;
     }
 
     public static class Debug

@@ -51,15 +51,31 @@ namespace UnityEngine
             return null;
         }
 
-        // Scripts of in-scene objects, in creation order.
-        static List<MonoBehaviour> Scripts()
+        // Components T of live in-scene objects (only of active ones if `running`), in creation order.
+        internal static List<T> Components<T>(bool running) where T : Component
         {
-            var list = new List<MonoBehaviour>();
-            for (int i = 0; i < objects.Count; i++)
-                if (objects[i].inScene)
-                    foreach (var c in objects[i].components)
-                        if (c is MonoBehaviour mb) list.Add(mb);
+            var list = new List<T>();
+            foreach (var g in objects)
+                if (running ? g.running : g.inScene)
+                    foreach (var c in g.components)
+                        if (c is T t) list.Add(t);
             return list;
+        }
+
+        static List<MonoBehaviour> Scripts() => Components<MonoBehaviour>(false);
+
+        // Update or LateUpdate: every started, enabled script of an active object.
+        static void Tick(string message)
+        {
+            foreach (var mb in Scripts())
+                if (mb.live && mb.started) Call(mb, message);
+        }
+
+        // A message to every awake script of an active object, disabled ones too.
+        static void Broadcast(string message, object arg = null)
+        {
+            foreach (var mb in Scripts())
+                if (mb.awoken && mb.go.running) Call(mb, message, arg);
         }
 
         // Awake (once) and OnEnable for a script of a running object, unless a scene is being built.
@@ -122,19 +138,24 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
+        // Takes out of the list the entries whose time has come.
+        static List<T> TakeDue<T>(List<T> list, Func<T, float> at)
+        {
+            Predicate<T> due = x => Time.Reached(at(x));
+            var taken = list.FindAll(due);
+            list.RemoveAll(due);
+            return taken;
+        }
+
         static void RunInvokes()
         {
-            var due = invokes.FindAll(i => Time.time >= i.at - 1e-5f);
-            invokes.RemoveAll(i => Time.time >= i.at - 1e-5f);
-            foreach (var i in due)
+            foreach (var i in TakeDue(invokes, i => i.at))
                 if (!i.mb.destroyed) Call(i.mb, i.method);
         }
 
         static void RunDestroys()
         {
-            var due = destroyQueue.FindAll(d => d.at <= Time.time + 1e-5f);
-            destroyQueue.RemoveAll(d => d.at <= Time.time + 1e-5f);
-            foreach (var d in due) DestroyNow(d.obj);
+            foreach (var d in TakeDue(destroyQueue, d => d.at)) DestroyNow(d.obj);
             objects.RemoveAll(g => g.destroyed);
         }
 
@@ -151,11 +172,7 @@ namespace UnityEngine
                     foreach (var c in x.components)
                         if (c is MonoBehaviour mb) scripts.Add(mb);
                 Kill(scripts);
-                foreach (var x in tree)
-                {
-                    x.destroyed = true;
-                    foreach (var c in x.components) c.destroyed = true;
-                }
+                foreach (var x in tree) MarkDestroyed(x);
                 g.transform.parentT?.children.Remove(g.transform);
                 g.transform.parentT = null;
             }
@@ -175,16 +192,26 @@ namespace UnityEngine
                 if (mb.awoken) Call(mb, "OnDestroy");
         }
 
+        static void MarkDestroyed(GameObject g)
+        {
+            g.destroyed = true;
+            foreach (var c in g.components) c.destroyed = true;
+        }
+
         static void Subtree(GameObject g, List<GameObject> into)
         {
             into.Add(g);
             foreach (var c in g.transform.children) Subtree(c.go, into);
         }
 
+        // The builder registered under that name; an unknown name is an error.
+        internal static Action Scene(string name) =>
+            scenes.TryGetValue(name, out var build) ? build : throw new ArgumentException("Level '" + name + "' is not registered");
+
         // Destroys every object, builds the scene, then Awake/OnEnable and OnLevelWasLoaded; Starts come with the next frame.
         internal static void Load(string name)
         {
-            if (!scenes.TryGetValue(name, out var build)) throw new ArgumentException("Level '" + name + "' is not registered");
+            Action build = Scene(name);
             foreach (var g in objects.ToArray())
                 if (g.transform.parentT == null) DestroyNow(g);
             objects.RemoveAll(g => g.destroyed);
@@ -197,14 +224,12 @@ namespace UnityEngine
             loadedLevel = name;
             foreach (var g in objects.ToArray())
                 if (g.transform.parentT == null) Activate(g);
-            foreach (var mb in Scripts())
-                if (mb.awoken && mb.go.running) Call(mb, "OnLevelWasLoaded", sceneOrder.IndexOf(name));
+            Broadcast("OnLevelWasLoaded", sceneOrder.IndexOf(name));
         }
 
         internal static void Quit()
         {
-            foreach (var mb in Scripts())
-                if (mb.awoken && mb.go.running) Call(mb, "OnApplicationQuit");
+            Broadcast("OnApplicationQuit");
             quitRequested = true;
         }
 
@@ -223,20 +248,16 @@ namespace UnityEngine
                     }
             }
             Physics.Simulate(Time.deltaTime);
-            foreach (var mb in Scripts())
-                if (mb.live && mb.started) Call(mb, "Update");
-            foreach (var g in objects.ToArray())
-                if (g.running)
-                    foreach (var c in g.components.ToArray())
-                        if (!(c is Behaviour b) || b.isEnabled)
-                        {
-                            try { c.EngineTick(); }
-                            catch (Exception e) { Debug.LogError(e); }
-                        }
+            Tick("Update");
+            foreach (var c in Components<Component>(true))
+                if (!(c is Behaviour b) || b.isEnabled)
+                {
+                    try { c.EngineTick(); }
+                    catch (Exception e) { Debug.LogError(e); }
+                }
             ResumeCoroutines(false);
             RunInvokes();
-            foreach (var mb in Scripts())
-                if (mb.live && mb.started) Call(mb, "LateUpdate");
+            Tick("LateUpdate");
             ResumeCoroutines(true);
             RunDestroys();
             if (pendingLoad != null)
@@ -250,11 +271,7 @@ namespace UnityEngine
 
         internal static void Reset(string dataPath)
         {
-            foreach (var g in objects)
-            {
-                g.destroyed = true;
-                foreach (var c in g.components) c.destroyed = true;
-            }
+            foreach (var g in objects) MarkDestroyed(g);
             objects.Clear();
             scenes.Clear();
             sceneOrder.Clear();

@@ -34,27 +34,17 @@ namespace UnityEngine
         }
 
         // Alive and not part of a prefab asset.
-        internal bool inScene
-        {
-            get
-            {
-                if (destroyed) return false;
-                for (var t = transform; t != null; t = t.parentT)
-                    if (t.go.prefab) return false;
-                return true;
-            }
-        }
+        internal bool inScene => InScene(false);
 
         // Active and in the scene: gets messages, Update and physics.
-        internal bool running
+        internal bool running => InScene(true);
+
+        bool InScene(bool active)
         {
-            get
-            {
-                if (destroyed) return false;
-                for (var t = transform; t != null; t = t.parentT)
-                    if (!t.go.activeSelf || t.go.prefab) return false;
-                return true;
-            }
+            if (destroyed) return false;
+            for (var t = transform; t != null; t = t.parentT)
+                if (t.go.prefab || active && !t.go.activeSelf) return false;
+            return true;
         }
 
         public void SetActive(bool value)

@@ -45,17 +45,9 @@ namespace UnityEngine
 
         public static GameObject[] Objects() => Engine.objects.Where(g => g.inScene).ToArray();
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.inScene && g.name == name);
-        public static T[] FindAll<T>() where T : Component => Objects().SelectMany(g => g.components.OfType<T>()).ToArray();
+        public static T[] FindAll<T>() where T : Component => Engine.Components<T>(false).ToArray();
 
-        internal static List<T> Active<T>() where T : Component
-        {
-            var list = new List<T>();
-            foreach (var g in Engine.objects)
-                if (g.running)
-                    foreach (var c in g.components)
-                        if (c is T t) list.Add(t);
-            return list;
-        }
+        internal static List<T> Active<T>() where T : Component => Engine.Components<T>(true);
 
         public static void Reset(string dataPath) => Engine.Reset(dataPath);
     }

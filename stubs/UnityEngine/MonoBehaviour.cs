@@ -61,7 +61,7 @@ namespace UnityEngine
             if (owner.destroyed || owner.go != null && !owner.go.running) { done = true; return false; }
             if (kind == 2 || endOfFrame) return kind == 2 && endOfFrame;
             if (kind == 3) return wait.done;
-            return Time.frameCount >= frame && (kind == 0 || Time.time >= at - 1e-5f);
+            return Time.frameCount >= frame && (kind == 0 || Time.Reached(at));
         }
 
         // Runs the coroutine up to its next yield.

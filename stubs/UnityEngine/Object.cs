@@ -53,7 +53,12 @@ namespace UnityEngine
             GameObject root = CopyTree(src, null, map);
             root.name = src.name + "(Clone)";
             foreach (var kv in map)
-                if (kv.Key is Component from && !(from is Transform)) CopyFields(from, (Component)kv.Value, map);
+                if (kv.Key is Component from && !(from is Transform))
+                {
+                    // Scripts: their public and [SerializeField] fields; engine components: every field.
+                    CopyFields(from, kv.Value, typeof(Component), !(from is MonoBehaviour), map, 0);
+                    if (from is Behaviour b) ((Behaviour)kv.Value).isEnabled = b.isEnabled;
+                }
             Transform t = root.transform;
             t.localPosition = pose?.Item1 ?? src.transform.position;
             t.localRotation = pose?.Item2 ?? src.transform.rotation;
@@ -85,14 +90,12 @@ namespace UnityEngine
 
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        // Scripts: their public and [SerializeField] fields; engine components: every field.
-        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
+        // The fields declared below `top` (every one, or only the serialized ones), copied by TryCopy's rule.
+        static void CopyFields(object from, object to, Type top, bool every, Dictionary<Object, Object> map, int depth)
         {
-            bool script = from is MonoBehaviour;
-            for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            for (Type t = from.GetType(); t != top; t = t.BaseType)
                 foreach (var f in t.GetFields(Fields))
-                    if ((!script || Serialized(f)) && TryCopy(f.GetValue(from), map, 0, out object v)) f.SetValue(to, v);
-            if (from is Behaviour b) ((Behaviour)to).isEnabled = b.isEnabled;
+                    if ((every || Serialized(f)) && TryCopy(f.GetValue(from), map, depth, out object v)) f.SetValue(to, v);
         }
 
         static bool Serialized(FieldInfo f) =>
@@ -130,9 +133,7 @@ namespace UnityEngine
             {
                 object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
                     ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-                for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
-                    foreach (var f in bt.GetFields(Fields))
-                        if (Serialized(f) && TryCopy(f.GetValue(v), map, depth + 1, out object e)) f.SetValue(n, e);
+                CopyFields(v, n, typeof(object), false, map, depth + 1);
                 copy = n;
                 return true;
             }

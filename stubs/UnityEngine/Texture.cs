@@ -25,7 +25,6 @@ namespace UnityEngine
         // Rows bottom-up as in Unity: pixel (x, y) is at index x + y * width, y = 0 the bottom row.
         internal Color32[] pixels;
         internal TextureFormat format;
-        internal bool applied;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 
@@ -60,7 +59,6 @@ namespace UnityEngine
                 Color c = colors[i];
                 pixels[i] = new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), HasAlpha ? ToByte(c.a) : (byte)255);
             }
-            applied = false;
         }
 
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
@@ -73,7 +71,6 @@ namespace UnityEngine
                 pixels[i] = colors[i];
                 if (!HasAlpha) pixels[i].a = 255;
             }
-            applied = false;
         }
 
         void Check(int length)
@@ -82,8 +79,8 @@ namespace UnityEngine
                 throw new ArgumentException($"Array size must be at least width*height ({pixels.Length}), got {length}");
         }
 
-        // Marks the pixels as uploaded (there is no graphics memory here).
-        public void Apply(bool updateMipmaps = true) => applied = true;
+        // Uploads the pixels to graphics memory, which does not exist here: nothing to do.
+        public void Apply(bool updateMipmaps = true) { }
 
         public byte[] EncodeToPNG()
         {
@@ -116,7 +113,6 @@ namespace UnityEngine
                     Pixel p = png.GetPixel(x, y);
                     pixels[x + (h - 1 - y) * w] = new Color32(p.R, p.G, p.B, png.HasAlphaChannel ? p.A : (byte)255);
                 }
-            applied = false;
             return true;
         }
     }

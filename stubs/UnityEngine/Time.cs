@@ -11,6 +11,9 @@ namespace UnityEngine
         public static float deltaTime => unscaledDeltaTime * timeScale;
         public static float time { get; internal set; }
 
+        // Whether scaled time has come to `at` (a small tolerance for the summed frame times).
+        internal static bool Reached(float at) => time >= at - 1e-5f;
+
         internal static void Advance()
         {
             frameCount++;
