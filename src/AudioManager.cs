@@ -98,9 +98,9 @@ public class AudioManager : MonoBehaviour
 
 	private void SetVolSFXAudioManager(float volPercentage)
 	{
-		m_audioSourceGo.volume = volPercentage * 1f;
-		m_audioSourceAmbient.volume = volPercentage * 1f;
-		m_audioSourceAmbientLanlaViaW.volume = volPercentage * 1f;
+		m_audioSourceGo.volume = volPercentage;
+		m_audioSourceAmbient.volume = volPercentage;
+		m_audioSourceAmbientLanlaViaW.volume = volPercentage;
 	}
 
 	/// <summary>

@@ -25,7 +25,12 @@ public class CollectibleComponent : MonoBehaviour
 	{
 		m_lane = GetComponent<LaneComponent>();
 		// All free until Initialize; curve lanes never get it.
-		gridTypes = new CollectibleGridType[(m_lane.isLongLane ? 2 : 1) * GameConfig.LANE_LENGTH];
+		gridTypes = FreeGrids();
+	}
+
+	private CollectibleGridType[] FreeGrids()
+	{
+		return new CollectibleGridType[(m_lane.isLongLane ? 2 : 1) * GameConfig.LANE_LENGTH];
 	}
 
 	/// <summary>
@@ -34,7 +39,7 @@ public class CollectibleComponent : MonoBehaviour
 	public void Initialize()
 	{
 		// Sized again: a long lane is split into two short ones before this.
-		gridTypes = new CollectibleGridType[(m_lane.isLongLane ? 2 : 1) * GameConfig.LANE_LENGTH];
+		gridTypes = FreeGrids();
 		if (m_lane.isPit) {
 			for (int i = 0; i < gridTypes.Length; i++) {
 				gridTypes[i] = CollectibleGridType.NOT_AVAILABLE;

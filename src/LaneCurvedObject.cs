@@ -8,8 +8,9 @@ public class LaneCurvedObject : MonoBehaviour
 {
 	void Update()
 	{
-		if (LaneCurveManager.instance != null && renderer != null) {
-			renderer.material.SetVector("_Offset", LaneCurveManager.instance.currentCurve);
+		Renderer r = renderer; // a component lookup: once a frame, not twice
+		if (LaneCurveManager.instance != null && r != null) {
+			r.material.SetVector("_Offset", LaneCurveManager.instance.currentCurve);
 		}
 	}
 }

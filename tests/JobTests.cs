@@ -20,16 +20,6 @@ public class JobTests : GameTest
         return writer.ToString();
     }
 
-    /// <summary>The menu with the tutorial already seen (as saved), then Play: the run is on.</summary>
-    static Avatar StartRun()
-    {
-        PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, 0);
-        Load("LaneTest");
-        Run("wait 2\nclick ButtonPlay\nwait 3.2");
-        Assert.True(GameManager.isStartCountTime);
-        return GameManager.avatar;
-    }
-
     /// <summary>A box the way a level part holds one: a front hazard at the runner's right hand plus (x, z).</summary>
     static GameObject Hazard(Avatar runner, float x, float z, Vector3 size)
     {
@@ -39,11 +29,6 @@ public class JobTests : GameTest
         go.AddComponent<BoxCollider>().size = size;
         go.GetComponent<BoxCollider>().center = new Vector3(0, size.y / 2, 0);
         return go;
-    }
-
-    static void RunUntil(Func<bool> done, float maxSeconds)
-    {
-        for (int i = 0; i < maxSeconds * 60 && !done(); i++) Host.Frame();
     }
 
     static bool Shows(string line) => Screen().Contains(line);

@@ -18,16 +18,6 @@ public class RuleTests : GameTest
         Assert.Equal(text, UIIngameManager.formatNumber(number));
     }
 
-    // An inactive object gets its Awake when activated, after the test has set its fields.
-    static GameObject Inactive(string name, Transform parent = null, float z = 0)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        if (parent != null) go.transform.parent = parent;
-        go.transform.localPosition = new Vector3(0, 0, z);
-        return go;
-    }
-
     // A lane as the prefabs are built: "Obstacles" with templates at the given z, "Visuals" with
     // part1 and part2, the ground box. Left inactive.
     static LaneComponent Lane(bool isLong = false, bool pit = false, params float[] templates)

@@ -1,6 +1,5 @@
 // The rules of the run (bars, speed, lanes, the runner) and of the result screen, checked in the
 // example's scenes; the slips mended in issue 7 each have a test here that fails on the old code.
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -14,20 +13,6 @@ public class RunRuleTests : GameTest
         PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, tutorial ? 1 : 0);
         Load("LaneTest");
         Run("wait 4");
-    }
-
-    static Avatar StartRun()
-    {
-        Menu();
-        Run("click ButtonPlay\nwait 3.5"); // the runner takes lane keys 3 s after the start
-        Assert.True(GameManager.avatar.enabled && GameManager.isStartCountTime);
-        return GameManager.avatar;
-    }
-
-    static bool FramesUntil(Func<bool> done, int max = 1200)
-    {
-        for (int i = 0; i < max && !done(); i++) Host.Frame();
-        return done();
     }
 
     [Fact]
@@ -138,11 +123,11 @@ public class RunRuleTests : GameTest
         bool Spawned(string lane) => Host.FindAll<LaneComponent>().Any(l => l.name.EndsWith(" - " + lane));
         foreach (var (at, lanes) in new[] { (4f, new[] { "Jump Slide", "Wires", "Long" }), (7f, new[] { "Traffic", "Long Block" }) })
         {
-            Assert.True(FramesUntil(() => Time.time >= start + at - 0.05f));
+            Assert.True(RunUntil(() => Time.time >= start + at - 0.05f));
             Assert.DoesNotContain(lanes, lane => InSet(lane) || Spawned(lane));
             Host.RunFrames(4);
             Assert.True(lanes.All(InSet));
-            Assert.True(FramesUntil(() => lanes.Any(Spawned)));
+            Assert.True(RunUntil(() => lanes.Any(Spawned)));
         }
     }
 
@@ -210,9 +195,7 @@ public class RunRuleTests : GameTest
     [Fact]
     public void TutorialPromptsComeAtTheMarksInOrder()
     {
-        var fresh = new GameObject("Fresh");
-        fresh.SetActive(false);
-        float[] marks = fresh.AddComponent<Avatar>().m_distanceTutorial;
+        float[] marks = Inactive("Fresh").AddComponent<Avatar>().m_distanceTutorial;
         Menu(tutorial: true);
         GameManager.avatar.m_distanceTutorial = marks;
         GameManager.IsLanlaViaWActive = true; // obstacles do not kill: only the prompts matter here
@@ -222,7 +205,7 @@ public class RunRuleTests : GameTest
         float[] expected = { 17, 47, 77, 107, 137, 167 };
         for (int i = 0; i < prompts.Length; i++)
         {
-            Assert.True(FramesUntil(() => Time.timeScale == 0), "no prompt " + i);
+            Assert.True(RunUntil(() => Time.timeScale == 0), "no prompt " + i);
             Assert.InRange(GameManager.runDistance, expected[i], expected[i] + 0.2f); // within this frame's step
             Host.Frame();
             Assert.Contains("label LabelTutorial: " + prompts[i].Item1, Screen());
@@ -245,10 +228,10 @@ public class RunRuleTests : GameTest
         GameManager.IsLanlaViaWActive = true; // nothing kills and no turns on the way
         generator.isGenerateTurn = true;
         Run("key Right");
-        Assert.True(FramesUntil(() => runner.m_currLane.isCurveLane), runner.m_currLane.name + " " + runner.transform.position + " " + runner.m_isAlive);
+        Assert.True(RunUntil(() => runner.m_currLane.isCurveLane), runner.m_currLane.name + " " + runner.transform.position + " " + runner.m_isAlive);
         Assert.True(runner.m_currLane.isCurveRight);
         runner.m_runSpeed = 200;
-        Assert.True(FramesUntil(() => !runner.m_currLane.isCurveLane, 60));
+        Assert.True(RunUntil(() => !runner.m_currLane.isCurveLane, 1));
         LaneComponent next = runner.m_currLane;
         Vector3 off = runner.transform.position - next.transform.position;
         Vector3 r = next.transform.right;
@@ -259,8 +242,7 @@ public class RunRuleTests : GameTest
     [Fact]
     public void ShineWaitsItsDelayBeforeFadingIn()
     {
-        var go = new GameObject("Shine");
-        go.SetActive(false);
+        var go = Inactive("Shine");
         var shine = go.AddComponent<Shine>();
         shine.m_spriteRenderer = go.AddComponent<SpriteRenderer>();
         shine.m_delayShine = 3;

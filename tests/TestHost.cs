@@ -46,6 +46,34 @@ public abstract class GameTest : IDisposable
 
     protected static List<string> Screen() => Commands.Screen();
 
+    /// <summary>Frames until done() holds, at most maxSeconds of them; tells whether it holds.</summary>
+    protected static bool RunUntil(Func<bool> done, float maxSeconds = 20)
+    {
+        for (int i = 0; i < maxSeconds * 60 && !done(); i++) Host.Frame();
+        return done();
+    }
+
+    /// <summary>The menu with the tutorial already seen (as saved), then Play: the run is on and the
+    /// runner takes lane keys (3 s after the start).</summary>
+    protected static Avatar StartRun()
+    {
+        PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, 0);
+        Load("LaneTest");
+        Run("wait 2\nclick ButtonPlay\nwait 3.2");
+        Assert.True(GameManager.avatar.enabled && GameManager.isStartCountTime);
+        return GameManager.avatar;
+    }
+
+    /// <summary>An inactive object: it gets its Awake when activated, after the test has set its fields.</summary>
+    protected static GameObject Inactive(string name, Transform parent = null, float z = 0)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null) go.transform.parent = parent;
+        go.transform.localPosition = new Vector3(0, 0, z);
+        return go;
+    }
+
     // Every static field of the Game, Stubs and Example assemblies (closed generic bases included),
     // const fields skipped; collections and plug-in objects held in readonly fields by their contents.
     static List<(FieldInfo, object, object)> Take()

@@ -29,9 +29,8 @@ public class SPFacebook : Singleton<SPFacebook>
     public void Post(string toId, string link, string linkName, string linkCaption, string linkDescription,
         string picture, string actionName, string actionLink, string reference)
     {
-        ShareOutput.Print("Facebook", "post to=\"" + toId + "\" link=\"" + link + "\" name=\"" + linkName + "\" caption=\""
-            + linkCaption + "\" description=\"" + linkDescription + "\" picture=\"" + picture + "\" action=\""
-            + actionName + "\" " + actionLink);
+        ShareOutput.Print("Facebook", "post " + ShareOutput.Link(toId, link, linkName, linkCaption, linkDescription, picture)
+            + " action=\"" + actionName + "\" " + actionLink);
     }
 }
 

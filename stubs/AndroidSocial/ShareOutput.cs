@@ -10,6 +10,13 @@ internal static class ShareOutput
         System.Console.WriteLine("[" + service + "] " + what);
     }
 
+    /// <summary>The link fields of a feed post, as FB.Feed and SPFacebook.Post print them.</summary>
+    internal static string Link(string toId, string link, string name, string caption, string description, string picture)
+    {
+        return "to=\"" + toId + "\" link=\"" + link + "\" name=\"" + name + "\" caption=\"" + caption
+            + "\" description=\"" + description + "\" picture=\"" + picture + "\"";
+    }
+
     /// <summary>Writes the PNG bytes to persistentDataPath/fileName; returns the file's path.</summary>
     internal static string Save(string fileName, byte[] png)
     {

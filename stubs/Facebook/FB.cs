@@ -70,8 +70,7 @@ public static class FB
         Facebook.FacebookDelegate callback = null)
     {
         if (!IsLoggedIn) { Answer(callback, null, "not logged in"); return; }
-        ShareOutput.Print("Facebook", "feed to=\"" + toId + "\" link=\"" + link + "\" name=\"" + linkName + "\" caption=\""
-            + linkCaption + "\" description=\"" + linkDescription + "\" picture=\"" + picture + "\"");
+        ShareOutput.Print("Facebook", "feed " + ShareOutput.Link(toId, link, linkName, linkCaption, linkDescription, picture));
         Answer(callback, "{\"post_id\":\"" + (++lastId) + "\"}", null);
     }
 

@@ -13,8 +13,7 @@ public abstract class UITweener : MonoBehaviour
 
     float mFactor;
     float mDirection = 1f;
-    bool mStarted;
-    float mWaited;
+    float mWaited; // time spent in the delay since the start
 
     public void PlayForward() { Play(1f); }
 
@@ -23,14 +22,14 @@ public abstract class UITweener : MonoBehaviour
     void Play(float direction)
     {
         mDirection = direction;
-        if (!enabled) mStarted = false;
+        if (!enabled) mWaited = 0f;
         enabled = true;
     }
 
     /// <summary>Back to the start of the current direction (from when forward), applied at once.</summary>
     public void ResetToBeginning()
     {
-        mStarted = false;
+        mWaited = 0f;
         mFactor = mDirection < 0f ? 1f : 0f;
         Sample(mFactor);
     }
@@ -38,11 +37,6 @@ public abstract class UITweener : MonoBehaviour
     void Update()
     {
         float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-        if (!mStarted)
-        {
-            mStarted = true;
-            mWaited = 0f;
-        }
         if (mWaited < delay)
         {
             mWaited += dt;

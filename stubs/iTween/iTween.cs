@@ -18,6 +18,7 @@ public class iTween : MonoBehaviour
     bool realTime, isLocal, running, begun;
     EaseType ease = EaseType.easeOutExpo;
     Vector3[] points;
+    AudioSource source;
     float fromValue, toValue;
 
     public static Hashtable Hash(params object[] args)
@@ -27,8 +28,8 @@ public class iTween : MonoBehaviour
         return table;
     }
 
-    /// <summary>Moves to "position" (a Vector3 or Transform, or "x"/"y"/"z") or along "path" (an
-    /// iTweenPath's name, the path itself, or Vector3[]), in local space when "islocal".</summary>
+    /// <summary>Moves to "position" (a Vector3) or along "path" (an iTweenPath's name), in local
+    /// space when "islocal".</summary>
     public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Move); }
 
     /// <summary>Runs "from" to "to" (floats), sending "onupdate" the current value each frame.</summary>
@@ -101,6 +102,7 @@ public class iTween : MonoBehaviour
 
     void Apply(float e)
     {
+        float v = fromValue + (toValue - fromValue) * e;
         switch (kind)
         {
             case Kind.Move:
@@ -109,12 +111,10 @@ public class iTween : MonoBehaviour
                 else transform.position = p;
                 break;
             case Kind.Value:
-                float v = fromValue + (toValue - fromValue) * e;
                 if (args.Contains("onupdate")) Target("onupdatetarget").Send((string)args["onupdate"], v);
                 break;
             case Kind.Audio:
-                AudioSource source = GetComponent<AudioSource>();
-                if (source != null) source.volume = fromValue + (toValue - fromValue) * e;
+                if (source != null) source.volume = v;
                 break;
         }
     }
@@ -124,8 +124,8 @@ public class iTween : MonoBehaviour
     {
         begun = true;
         if (kind == Kind.Move) points = MovePoints();
-        AudioSource source = GetComponent<AudioSource>();
-        if (kind == Kind.Audio && source != null)
+        if (kind == Kind.Audio) source = GetComponent<AudioSource>();
+        if (source != null)
         {
             fromValue = source.volume;
             toValue = args.Contains("volume") ? Convert.ToSingle(args["volume"]) : source.volume;
@@ -134,10 +134,7 @@ public class iTween : MonoBehaviour
 
     GameObject Target(string key)
     {
-        object o = args[key];
-        if (o is GameObject) return (GameObject)o;
-        if (o is Component) return ((Component)o).gameObject;
-        return gameObject;
+        return args[key] as GameObject ?? gameObject;
     }
 
     /// <summary>The points the move passes: the current position, then the path's nodes or the
@@ -146,22 +143,9 @@ public class iTween : MonoBehaviour
     {
         Vector3 start = isLocal ? transform.localPosition : transform.position;
         var list = new List<Vector3> { start };
-        object path = args["path"];
-        if (path is string) path = iTweenPath.Find((string)path);
-        if (path is iTweenPath) list.AddRange(((iTweenPath)path).nodes);
-        else if (path is Vector3[]) list.AddRange((Vector3[])path);
-        else if (path != null) throw new ArgumentException("iTween: unknown path " + args["path"]);
-        else
-        {
-            Vector3 end = start;
-            object pos = args["position"];
-            if (pos is Transform) end = isLocal ? ((Transform)pos).localPosition : ((Transform)pos).position;
-            else if (pos is Vector3) end = (Vector3)pos;
-            if (args.Contains("x")) end.x = Convert.ToSingle(args["x"]);
-            if (args.Contains("y")) end.y = Convert.ToSingle(args["y"]);
-            if (args.Contains("z")) end.z = Convert.ToSingle(args["z"]);
-            list.Add(end);
-        }
+        iTweenPath path = args["path"] is string name ? iTweenPath.Find(name) : null;
+        if (path != null) list.AddRange(path.nodes);
+        else list.Add(args["position"] is Vector3 ? (Vector3)args["position"] : start);
         return list.ToArray();
     }
 

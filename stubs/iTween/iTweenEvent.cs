@@ -9,7 +9,7 @@ public class iTweenEvent : MonoBehaviour
 {
     public enum TweenType { MoveTo, AudioTo }
 
-    /// <summary>One inspector value; references to objects are remapped by Instantiate.</summary>
+    /// <summary>One inspector value.</summary>
     [Serializable]
     internal class Entry
     {
@@ -18,8 +18,7 @@ public class iTweenEvent : MonoBehaviour
         public float number;
         public bool flag;
         public Vector3 vector;
-        public UnityEngine.Object reference;
-        public int kind; // 0 number, 1 bool, 2 Vector3, 3 object reference, 4 text
+        public int kind; // 0 number, 1 bool, 2 Vector3, 3 text
     }
 
     public string tweenName = "";
@@ -27,15 +26,14 @@ public class iTweenEvent : MonoBehaviour
     [SerializeField] List<Entry> values = new List<Entry>();
 
     /// <summary>Sets one of the tween's values: a string (also for enum names such as easetype), a
-    /// number, a bool, a Vector3 or an object reference (GameObject, Transform, iTweenPath).</summary>
+    /// number, a bool or a Vector3.</summary>
     public void SetValue(string key, object value)
     {
         values.RemoveAll(e => string.Equals(e.key, key, StringComparison.OrdinalIgnoreCase));
         Entry entry = new Entry { key = key };
         if (value is bool) { entry.kind = 1; entry.flag = (bool)value; }
         else if (value is Vector3) { entry.kind = 2; entry.vector = (Vector3)value; }
-        else if (value is UnityEngine.Object) { entry.kind = 3; entry.reference = (UnityEngine.Object)value; }
-        else if (value is string || value is Enum) { entry.kind = 4; entry.text = value.ToString(); }
+        else if (value is string || value is Enum) { entry.kind = 3; entry.text = value.ToString(); }
         else { entry.kind = 0; entry.number = Convert.ToSingle(value); }
         values.Add(entry);
     }
@@ -45,8 +43,7 @@ public class iTweenEvent : MonoBehaviour
         Hashtable args = new Hashtable();
         foreach (Entry e in values)
         {
-            args[e.key] = e.kind == 1 ? e.flag : e.kind == 2 ? e.vector : e.kind == 3 ? e.reference
-                : e.kind == 4 ? (object)e.text : e.number;
+            args[e.key] = e.kind == 1 ? e.flag : e.kind == 2 ? e.vector : e.kind == 3 ? (object)e.text : e.number;
         }
         switch (type)
         {
