@@ -52,14 +52,8 @@ public static class CreditsScene
         lanes.m_runnerTransform = runnerGo.transform;
         lanes.environmentGenerator = environment;
         lanes.emptyLanePrefabs = Host.MakePrefab(Scenes.Lane("EmptyLane").gameObject);
-        lanes.currentLanes = new LaneComponent[3];
+        lanes.currentLanes = Scenes.StartLanes(lanes.transform, "Lane");
         lanes.nextLanes = new LaneComponent[3];
-        for (int i = 0; i < 3; i++)
-        {
-            var lane = lanes.currentLanes[i] = Scenes.Lane("Lane " + i);
-            lane.transform.parent = lanes.transform;
-            lane.transform.position = new Vector3((i - 1) * GameConfig.trackWidth, 0f, 0f);
-        }
         runner.m_currLane = lanes.currentLanes[1];
 
         var follow = Scenes.MainCamera().gameObject.AddComponent<SmoothFollow>();

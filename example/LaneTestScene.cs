@@ -34,13 +34,7 @@ public static partial class LaneTestScene
         generator.collectibleHitLayer = Mask(GameManager.LYR_GROUND);
         generator.generateTurnChance = 10; // percent per generated row once running
         generator.nextLanes = new LaneComponent[3];
-        generator.currentLanes = new LaneComponent[3];
-        for (int i = 0; i < 3; i++)
-        {
-            var lane = generator.currentLanes[i] = Scenes.Lane("Start Lane " + i);
-            lane.transform.parent = generator.transform;
-            lane.transform.localPosition = new Vector3((i - 1) * GameConfig.trackWidth, 0, 0);
-        }
+        generator.currentLanes = Scenes.StartLanes(generator.transform, "Start Lane");
         Prefabs(generator, themes);
 
         var curveManager = Scenes.Add<LaneCurveManager>("LaneCurveManager");

@@ -52,6 +52,19 @@ public static class Scenes
 
     /// <summary>A lane as LaneComponent reads it: the ground box (30 units, 60 when long) on the "Ground"
     /// layer, "Obstacles", and "Visuals" with "part1" and "part2" (the far half, shown on long lanes).</summary>
+    /// <summary>A generator's first row: left, middle and right lanes, one track width apart, under it.</summary>
+    internal static LaneComponent[] StartLanes(Transform parent, string name)
+    {
+        var lanes = new LaneComponent[3];
+        for (int i = 0; i < 3; i++)
+        {
+            lanes[i] = Lane(name + " " + i);
+            lanes[i].transform.parent = parent;
+            lanes[i].transform.localPosition = new Vector3((i - 1) * GameConfig.trackWidth, 0, 0);
+        }
+        return lanes;
+    }
+
     internal static LaneComponent Lane(string name, bool isLong = false)
     {
         var go = Make(name);
