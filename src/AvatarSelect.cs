@@ -183,15 +183,13 @@ public class AvatarSelect : MonoBehaviour
                 }
 
                 GameManager.isRetry = false;
+
+                LaneGenerator.Instance.GameStart();
+
+                GameManager.SendAnalytics("Play:Gender:" + ((GameManager.avatar.m_gender == Avatar.AvatarGender.MALE) ? "Male" : "Female"));
+                GameManager.SendAnalytics("Play:Theme Index:" + ThemeManager.instance.activeIndex);
             }
         }
-
-        // These run for every click, even when this runner was not the chosen one, so they can
-        // fire once per selection script.
-        LaneGenerator.Instance.GameStart();
-
-        GameManager.SendAnalytics("Play:Gender:" + ((GameManager.avatar.m_gender == Avatar.AvatarGender.MALE) ? "Male" : "Female"));
-        GameManager.SendAnalytics("Play:Theme Index:" + ThemeManager.instance.activeIndex);
     }
 
     IEnumerator EnableKey()

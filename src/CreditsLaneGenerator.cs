@@ -111,8 +111,8 @@ public class CreditsLaneGenerator : MonoBehaviour {
                     e.transform.rotation = nextLanes[i].transform.rotation;
                 }
             } else {
-                // A reused far half joins this row's environment as an extension link, keeping its
-                // first environmentLink.
+                // A reused far half has no environmentLink of its own; it joins this row's
+                // environment as an extension link.
                 nextLanes[i].environmentExtLink = e;
                 e.RegisterLane(nextLanes[i]);
                 if (i == 1) {

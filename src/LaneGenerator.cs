@@ -391,7 +391,7 @@ public class LaneGenerator : MonoBehaviour {
 				}
 			}// reuse older lanes, stay or trawl back
 			else {
-				// A reused lane keeps its first environment and links this one as an extension.
+				// A reused far half has no environment of its own; it links this one as an extension.
 				nextLanes[i].environmentExtLink = env;
 				env.RegisterLane(nextLanes[i]);
 
@@ -507,7 +507,8 @@ public class LaneGenerator : MonoBehaviour {
 			pos2.y = npc[type].transform.position.y;
 			GameObject npcInstance = (GameObject)Instantiate(npc[type],pos2,lane.transform.rotation);
 			npcInstance.transform.forward = direction;
-			npcInstance.transform.parent = lane.environmentLink.transform;
+			// The far half of a split lane is linked to its segment only as an extension.
+			npcInstance.transform.parent = (lane.environmentLink != null ? lane.environmentLink : lane.environmentExtLink).transform;
 			CollectibleSpecial npcComponent = npcInstance.GetComponent<CollectibleSpecial>();
 			npcComponent.m_isRight = mutlierMultiplier > 0;
 			npcComponent.m_isSpecialTagging = true;

@@ -10,16 +10,6 @@ public class JobTests : GameTest
 {
     // ---- helpers
 
-    /// <summary>Stdout written while the action runs (GA lines, share lines).</summary>
-    static string Capture(Action action)
-    {
-        TextWriter old = Console.Out;
-        var writer = new StringWriter();
-        Console.SetOut(writer);
-        try { action(); } finally { Console.SetOut(old); }
-        return writer.ToString();
-    }
-
     /// <summary>A box the way a level part holds one: a front hazard at the runner's right hand plus (x, z).</summary>
     static GameObject Hazard(Avatar runner, float x, float z, Vector3 size)
     {

@@ -1,7 +1,8 @@
 // The rules of the run (bars, speed, lanes, the runner) and of the result screen, checked in the
-// example's scenes; the slips mended in issue 7 each have a test here that fails on the old code.
+// example's scenes; the faults mended in issues 7 and 12 each have a test here that fails on the old code.
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Grid = CollectibleComponent.CollectibleGridType;
@@ -129,6 +130,42 @@ public class RunRuleTests : GameTest
             Assert.True(lanes.All(InSet));
             Assert.True(RunUntil(() => lanes.Any(Spawned)));
         }
+    }
+
+    // Issue 12, fault 1: only the click that starts the run schedules the switches and sends the
+    // "Play:" events; not one the ready check refuses, nor the other runner's script again.
+    [Fact]
+    public void OnlyTheClickThatStartsTheRunSchedulesDifficultyAndSendsPlayEvents()
+    {
+        Menu();
+        LaneGenerator.Instance.easyTimeSpan = 1;
+        string refused = Capture(() => Run("click ButtonRight\nclick ButtonPlay\nwait 1.5"));
+        Assert.False(GameManager.isStartCountTime);
+        Assert.DoesNotContain("Difficulty set to medium", refused);
+        string started = Capture(() => Run("wait 3\nclick ButtonPlay\nwait 1.5"));
+        Assert.True(GameManager.isStartCountTime);
+        Assert.Single(Regex.Matches(started, "Difficulty set to medium"));
+        string ga = Capture(GA_Queue.ForceSubmit);
+        Assert.Single(Regex.Matches(ga, "event_id=\"Play:Gender:Female\""));
+        Assert.Single(Regex.Matches(ga, "event_id=\"Play:Theme Index:0\""));
+    }
+
+    // Issue 12, fault 2: the far half of a split long lane is linked to its row's segment only as an
+    // extension; a bonus barricade on it still puts its ten supporters in that segment.
+    [Fact]
+    public void BarricadeOnASplitLanesFarHalfStandsInItsSegment()
+    {
+        StartRun();
+        LaneGenerator generator = LaneGenerator.Instance;
+        GameObject[] longLane = { generator.laneComponentMediumPrefabs.First(p => p.name == "Long") };
+        generator.passableLanePrefabs = new[] { longLane, longLane, longLane };
+        generator.GenerateLanes(true, false, true);
+        generator.GenerateLanes(true, false, true);
+        LaneComponent far = generator.currentLanes[1];
+        Assert.Null(far.environmentLink);
+        generator.isSpecialTagging = true;
+        GameManager.BarAspiration = GameConfig.barAspirationLimit;
+        Assert.True(RunUntil(() => far.environmentExtLink.GetComponentsInChildren<CollectibleSpecial>().Length == 10, 10));
     }
 
     // Issue 7, slip 3: on an unpassable lane the coin path leaving it reads each grid's own type.

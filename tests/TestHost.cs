@@ -46,6 +46,16 @@ public abstract class GameTest : IDisposable
 
     protected static List<string> Screen() => Commands.Screen();
 
+    /// <summary>Stdout written while the action runs (logs, GA lines, share lines).</summary>
+    protected static string Capture(Action action)
+    {
+        TextWriter old = Console.Out;
+        var writer = new StringWriter();
+        Console.SetOut(writer);
+        try { action(); } finally { Console.SetOut(old); }
+        return writer.ToString();
+    }
+
     /// <summary>Frames until done() holds, at most maxSeconds of them; tells whether it holds.</summary>
     protected static bool RunUntil(Func<bool> done, float maxSeconds = 20)
     {
