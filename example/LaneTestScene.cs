@@ -125,7 +125,7 @@ public static partial class LaneTestScene
         go.AddComponent<Rigidbody>();
 
         // AvatarSelect reads its two tweens first (front to back, back to front); then the vehicle death's.
-        Tween(go, new Vector3(gender == Avatar.AvatarGender.MALE ? -1 : 1, 0, 0.5f), false, 0.5f);
+        Tween(go, new Vector3(gender == Avatar.AvatarGender.MALE ? 1 : -1, 0, 0.5f), false, 0.5f);
         Tween(go, new Vector3(0, 0, 1), false, 0.5f);
         avatar.m_itweenBumpedToCamera = Tween(go, new Vector3(0, 0, 0.6f), true, 0.4f, "OnBumpedToCameraComplete");
         avatar.m_itweenDropFromCamera = Tween(go, new Vector3(0, -4, 0.6f), true, 1.5f);

@@ -82,9 +82,10 @@ public static class ResultScene
         processor.cropContainer.SetDimensions(320, 320);
         m.imageProcessor = processor;
 
-        // Channel tool: makes a premultiplied copy of the first picture once (kept in outputTexture).
+        // Channel tool: makes a premultiplied copy of the first picture once and shows it.
         var reader = Scenes.Add<ImageReader>("ImageReader");
         reader.sourceTexture = Resources.Load<Texture2D>(m.photoList[0]);
+        reader.outputViewer = Scenes.Add<UITexture>("ImageReaderView", ui);
         reader.process = true;
     }
 
@@ -102,12 +103,7 @@ public static class ResultScene
         // Every clip and sound slot gets a placeholder named after it, as the inspector held them.
         foreach (FieldInfo f in typeof(Avatar).GetFields())
         {
-            if (f.FieldType == typeof(AnimationClip))
-            {
-                var clip = Scenes.Clip(f.Name.Substring(6));
-                f.SetValue(avatar, clip);
-                avatar.m_animation.AddClip(clip);
-            }
+            if (f.FieldType == typeof(AnimationClip)) f.SetValue(avatar, Scenes.Clip(f.Name.Substring(6)));
             else if (f.FieldType == typeof(AudioSource)) f.SetValue(avatar, go.AddComponent<AudioSource>());
         }
         return go;

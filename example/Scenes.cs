@@ -50,8 +50,6 @@ public static class Scenes
         return box;
     }
 
-    /// <summary>A lane as LaneComponent reads it: the ground box (30 units, 60 when long) on the "Ground"
-    /// layer, "Obstacles", and "Visuals" with "part1" and "part2" (the far half, shown on long lanes).</summary>
     /// <summary>A generator's first row: left, middle and right lanes, one track width apart, under it.</summary>
     internal static LaneComponent[] StartLanes(Transform parent, string name)
     {
@@ -65,6 +63,8 @@ public static class Scenes
         return lanes;
     }
 
+    /// <summary>A lane as LaneComponent reads it: the ground box (30 units, 60 when long) on the "Ground"
+    /// layer, "Obstacles", and "Visuals" with "part1" and "part2" (the far half, shown on long lanes).</summary>
     internal static LaneComponent Lane(string name, bool isLong = false)
     {
         var go = Make(name);
@@ -134,13 +134,11 @@ public static class Scenes
         return new AnimationClip { name = name };
     }
 
-    /// <summary>An Animation holding one clip per name, returned in the order given.</summary>
+    /// <summary>An Animation, and one placeholder clip per name, returned in the order given.</summary>
     internal static AnimationClip[] Animate(GameObject go, out Animation animation, params string[] names)
     {
         animation = go.AddComponent<Animation>();
-        var clips = new AnimationClip[names.Length];
-        for (int i = 0; i < names.Length; i++) animation.AddClip(clips[i] = Clip(names[i]));
-        return clips;
+        return System.Array.ConvertAll(names, Clip);
     }
 
     internal static AudioClip Sound(string name)

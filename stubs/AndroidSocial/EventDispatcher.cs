@@ -5,13 +5,10 @@ using System.Collections.Generic;
 
 public class CEvent
 {
-    internal string name;
-
     public object data { get; private set; }
 
-    internal CEvent(string name, object data)
+    internal CEvent(object data)
     {
-        this.name = name;
         this.data = data;
     }
 }
@@ -37,7 +34,7 @@ public class EventDispatcherBase
     internal void dispatch(string eventName, object data = null)
     {
         if (!listeners.ContainsKey(eventName)) return;
-        CEvent e = new CEvent(eventName, data);
+        CEvent e = new CEvent(data);
         foreach (DataEventHandlerFunction handler in listeners[eventName].ToArray()) handler(e);
     }
 }

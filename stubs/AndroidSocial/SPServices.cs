@@ -61,17 +61,13 @@ public class SPTwitter : Singleton<SPTwitter>
 
 public static class SPInstagram
 {
-    static readonly EventDispatcherBase events = new EventDispatcherBase();
-
     public static void Share(Texture2D image, string message)
     {
         ShareOutput.Print("Instagram", "share \"" + message + "\" image " + ShareOutput.Save("share_instagram.png", image));
     }
 
-    public static void addEventListener(string eventName, DataEventHandlerFunction handler)
-    {
-        events.addEventListener(eventName, handler);
-    }
+    /// <summary>A share here never fails, so no listener is ever called and none is kept.</summary>
+    public static void addEventListener(string eventName, DataEventHandlerFunction handler) { }
 }
 
 public static class SPShareUtility
@@ -86,8 +82,6 @@ public static class SPShareUtility
 public class TWResult
 {
     public string data { get; private set; }
-
-    internal TWResult(string data) { this.data = data; }
 }
 
 public enum InstaErrorCode { }

@@ -33,7 +33,7 @@ public static class FB
 
     public static bool IsLoggedIn { get; private set; }
 
-    public static void Init(Facebook.InitDelegate onInitComplete, Facebook.HideUnityDelegate onHideUnity = null, string authResponse = null)
+    public static void Init(Facebook.InitDelegate onInitComplete, Facebook.HideUnityDelegate onHideUnity = null)
     {
         inited = true;
         if (onInitComplete != null) onInitComplete();

@@ -1,6 +1,6 @@
 // Stands in for NGUI's tweens (UITweener, TweenPosition, TweenAlpha, TweenScale): a plain stand-in
-// that plays once, forward or reverse, over duration seconds after delay (unscaled time by
-// default, as NGUI does), then disables itself and runs its onFinished delegates.
+// that plays once, forward or reverse, over duration seconds after delay (unscaled time,
+// as NGUI does by default), then disables itself and runs its onFinished delegates.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +8,6 @@ public abstract class UITweener : MonoBehaviour
 {
     public float delay;
     public float duration = 1f;
-    internal bool ignoreTimeScale = true;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     float mFactor;
@@ -36,7 +35,7 @@ public abstract class UITweener : MonoBehaviour
 
     void Update()
     {
-        float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+        float dt = Time.unscaledDeltaTime;
         if (mWaited < delay)
         {
             mWaited += dt;

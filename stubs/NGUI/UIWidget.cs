@@ -8,7 +8,6 @@ public class UIWidget : MonoBehaviour
     [SerializeField] int mWidth = 100;
     [SerializeField] int mHeight = 100;
     [SerializeField] Texture mTexture;
-    [SerializeField] Transform mAnchor;
 
     public float alpha { get { return mAlpha; } set { mAlpha = value; } }
     public int width { get { return mWidth; } }
@@ -21,11 +20,8 @@ public class UIWidget : MonoBehaviour
         mHeight = h;
     }
 
-    /// <summary>Anchors the widget to a target (null clears the anchor); no layout is done here.</summary>
-    public void SetAnchor(Transform t)
-    {
-        mAnchor = t;
-    }
+    /// <summary>Anchors the widget to a target; no layout is done here, so nothing is kept.</summary>
+    public void SetAnchor(Transform t) { }
 }
 
 public class UISprite : UIWidget

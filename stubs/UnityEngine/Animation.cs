@@ -16,10 +16,7 @@ namespace UnityEngine
         PlayNow = 5,
     }
 
-    public class AnimationClip : Object
-    {
-        internal float length = 1f;
-    }
+    public class AnimationClip : Object { }
 
     public class AnimationState
     {
@@ -27,39 +24,29 @@ namespace UnityEngine
         public float time;
         public WrapMode wrapMode = WrapMode.Once;
         internal string name;
-        internal float length;
         internal bool playing;
 
         internal AnimationState() { }
 
         internal AnimationState Copy() =>
-            new AnimationState { speed = speed, wrapMode = wrapMode, name = name, length = length };
+            new AnimationState { speed = speed, wrapMode = wrapMode, name = name };
     }
 
     public class Animation : Behaviour
     {
-        // Clips are kept in a list so Instantiate copies them; a copy starts with fresh states built from them.
-        internal List<AnimationClip> clips = new List<AnimationClip>();
+        // Every clip is a blank placeholder of this length.
+        const float ClipLength = 1f;
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         readonly HashSet<AnimationState> clones = new HashSet<AnimationState>();
         readonly Queue<AnimationState> queue = new Queue<AnimationState>();
 
-        // Host API: gives the Animation a clip (as the inspector's clip list does).
-        public void AddClip(AnimationClip clip)
-        {
-            if (clip == null) return;
-            if (!clips.Contains(clip)) clips.Add(clip);
-            states.Remove(clip.name);
-        }
-
-        // A state per clip name; a name without a clip gets a state of the default length (1 s).
+        // A state per clip name.
         public AnimationState this[string name]
         {
             get
             {
                 if (states.TryGetValue(name, out AnimationState s)) return s;
-                AnimationClip clip = clips.Find(c => c != null && c.name == name);
-                return states[name] = new AnimationState { name = name, length = clip != null ? clip.length : 1f };
+                return states[name] = new AnimationState { name = name };
             }
         }
 
@@ -128,11 +115,11 @@ namespace UnityEngine
             foreach (AnimationState s in Playing())
             {
                 s.time += Time.deltaTime * s.speed;
-                if (s.time < s.length && s.time >= 0f) continue;
+                if (s.time < ClipLength && s.time >= 0f) continue;
                 if (s.wrapMode == WrapMode.Loop)
-                    s.time = s.length > 0f ? ((s.time % s.length) + s.length) % s.length : 0f;
+                    s.time = ((s.time % ClipLength) + ClipLength) % ClipLength;
                 else if (s.wrapMode == WrapMode.ClampForever)
-                    s.time = Mathf.Clamp(s.time, 0f, s.length);
+                    s.time = Mathf.Clamp(s.time, 0f, ClipLength);
                 else
                     Halt(s);
             }

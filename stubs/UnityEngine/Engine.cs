@@ -118,8 +118,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
-            var co = new Coroutine { owner = mb };
-            co.stack.Push(routine);
+            var co = new Coroutine { owner = mb, routine = routine };
             if (mb.go != null && !mb.go.running)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");

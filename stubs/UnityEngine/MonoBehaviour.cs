@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine part: Behaviour, MonoBehaviour, Coroutine, WaitForSeconds, WaitForEndOfFrame.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -46,12 +45,11 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal bool done;
-        // What it waits for: 0 next frame, 1 scaled time `at`, 2 end of frame, 3 the coroutine `wait`.
+        // What it waits for: 0 next frame, 1 scaled time `at`, 2 end of frame.
         int kind, frame;
         float at;
-        Coroutine wait;
 
         internal Coroutine() { }
 
@@ -60,33 +58,23 @@ namespace UnityEngine
             if (done) return false;
             if (owner.destroyed || owner.go != null && !owner.go.running) { done = true; return false; }
             if (kind == 2 || endOfFrame) return kind == 2 && endOfFrame;
-            if (kind == 3) return wait.done;
             return Time.frameCount >= frame && (kind == 0 || Time.Reached(at));
         }
 
         // Runs the coroutine up to its next yield.
         internal void Step()
         {
-            while (stack.Count > 0)
+            bool more;
+            try { more = routine.MoveNext(); }
+            catch (Exception e) { Debug.LogError(e); done = true; return; }
+            if (!more) { done = true; return; }
+            frame = Time.frameCount + 1;
+            kind = 0;
+            switch (routine.Current)
             {
-                IEnumerator top = stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogError(e); done = true; return; }
-                if (!more) { stack.Pop(); continue; }
-                object y = top.Current;
-                frame = Time.frameCount + 1;
-                kind = 0;
-                switch (y)
-                {
-                    case IEnumerator nested: stack.Push(nested); continue;
-                    case Coroutine c: if (c.done) continue; wait = c; kind = 3; return;
-                    case WaitForSeconds w: at = Time.time + w.seconds; kind = 1; return;
-                    case WaitForEndOfFrame _: kind = 2; return;
-                    default: return;
-                }
+                case WaitForSeconds w: at = Time.time + w.seconds; kind = 1; return;
+                case WaitForEndOfFrame _: kind = 2; return;
             }
-            done = true;
         }
     }
 

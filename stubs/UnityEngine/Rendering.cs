@@ -42,10 +42,8 @@ namespace UnityEngine
     {
         public Mesh sharedMesh;
 
-        // Reading `mesh` with no mesh yet gives the filter a new empty one, as Unity does.
         public Mesh mesh
         {
-            get => sharedMesh ?? (sharedMesh = new Mesh());
             set => sharedMesh = value;
         }
     }

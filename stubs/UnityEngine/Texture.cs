@@ -150,8 +150,6 @@ namespace UnityEngine
             h = requestedHeight;
         }
 
-        internal bool isPlaying { get; private set; }
-
         public void Play()
         {
             string path = Source;
@@ -161,10 +159,10 @@ namespace UnityEngine
             frame = tex.pixels;
             w = tex.width;
             h = tex.height;
-            isPlaying = true;
         }
 
-        public void Stop() => isPlaying = false;
+        // The last frame stays readable, as on a device.
+        public void Stop() { }
 
         public Color32[] GetPixels32() => frame != null ? (Color32[])frame.Clone() : new Color32[w * h];
     }

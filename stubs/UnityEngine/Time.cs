@@ -4,7 +4,6 @@ namespace UnityEngine
     public static class Time
     {
         internal const float unscaledDeltaTime = 1f / 60f;
-        internal static float unscaledTime;
         internal static int frameCount;
 
         public static float timeScale { get; set; } = 1f;
@@ -17,14 +16,12 @@ namespace UnityEngine
         internal static void Advance()
         {
             frameCount++;
-            unscaledTime += unscaledDeltaTime;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
             frameCount = 0;
-            unscaledTime = 0f;
             time = 0f;
             timeScale = 1f;
         }

@@ -21,7 +21,6 @@ public class iTweenEvent : MonoBehaviour
         public int kind; // 0 number, 1 bool, 2 Vector3, 3 text
     }
 
-    public string tweenName = "";
     public TweenType type = TweenType.MoveTo;
     [SerializeField] List<Entry> values = new List<Entry>();
 
