@@ -8,7 +8,7 @@ public class LaneCurvedObject : MonoBehaviour
 {
 	void Update()
 	{
-		Renderer r = renderer; // a component lookup: once a frame, not twice
+		Renderer r = renderer;
 		if (LaneCurveManager.instance != null && r != null) {
 			r.material.SetVector("_Offset", LaneCurveManager.instance.currentCurve);
 		}
