@@ -124,7 +124,8 @@ public class JobTests : GameTest
         Assert.True(Time.timeScale > 1f);
         Assert.True(GameManager.score >= GameManager.runDistance && GameManager.runDistance > 80);
         Assert.True(Shows("label LabelScore: " + UIIngameManager.formatNumber((int)GameManager.score)));
-        Assert.True(Shows("slider BarAspiration: " + Host.FindAll<UISlider>()[0].value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)));
+        float p = GameManager.BarAspiration / (float)GameConfig.barAspirationLimit; // the bar eases: p + p(1 - p)
+        Assert.True(Shows("slider BarAspiration: " + (p + p * (1 - p)).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     [Fact]
@@ -254,25 +255,19 @@ public class JobTests : GameTest
         Assert.Contains("event_id=\"Die:Pit:True\"", Capture(GA_Queue.ForceSubmit));
     }
 
+    // The first prompt; the six in order, at their marks, are RunRuleTests' TutorialPromptsComeAtTheMarksInOrder.
     [Fact]
     public void Job13_TutorialPromptsPauseUntilTheMatchingInput()
     {
         Load("LaneTest");
         Run("wait 2\nclick ButtonPlay");
-        foreach (var (key, caption) in new[] { ("Jump", "up to jump"), ("Jump", "up to jump"), ("Slide", "down to slide"),
-            ("Slide", "down to slide"), ("Right", "right"), ("Left", "left") })
-        {
-            RunUntil(() => Time.timeScale == 0f, 10);
-            Run("wait 0.5");
-            Assert.True(Shows("label LabelTutorial: Swipe " + caption), caption);
-            Run("key " + (key == "Jump" ? "Slide" : "Jump") + "\nwait 0.5");
-            Assert.Equal(0f, Time.timeScale);
-            Run("key " + key + "\nwait 0.1");
-            Assert.True(Time.timeScale > 0f);
-        }
-        Run("wait 3");
-        Assert.True(GameManager.avatar.m_isAlive);
-        Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_IS_TUTORIAL, 1));
+        Assert.True(RunUntil(() => Time.timeScale == 0f, 10));
+        Run("wait 0.5");
+        Assert.True(Shows("label LabelTutorial: Swipe up to jump"));
+        Run("key Slide\nwait 0.5");
+        Assert.Equal(0f, Time.timeScale);
+        Run("key Jump\nwait 0.1");
+        Assert.True(Time.timeScale > 0f);
     }
 
     [Fact]
@@ -455,15 +450,19 @@ public class JobTests : GameTest
         Host.SetMouse(false, new Vector3(540, 960, 0));
         Assert.Equal("LaneTest", Host.LoadedLevelName);
         Load("Result");
+        var reader = Host.FindAll<ImageReader>()[0]; // ImageReader: a premultiplied copy, shown
+        reader.sourceTexture = new Texture2D(2, 1);
+        reader.sourceTexture.SetPixels(new[] { new Color(1, 0.5f, 0, 0.5f), new Color(1, 1, 1, 1) });
         Run("wait 0.1");
-        var reader = Host.FindAll<ImageReader>()[0]; // ImageReader: premultiplied copy
-        Color source = reader.sourceTexture.GetPixels()[0], output = reader.outputTexture.GetPixels()[0];
-        Assert.Equal(source.r * source.a, output.r, 3);
+        Color output = reader.outputTexture.GetPixels()[0];
+        Assert.Equal(0.5f, output.r, 2); // 1 x alpha 0.5
+        Assert.Equal(0.25f, output.g, 2);
+        Assert.True(Shows("texture ImageReaderView: 2x1"));
         Load("Credits");
-        Transform balloon = Host.FindAll<Test>()[0].transform;
-        Vector3 start = balloon.localPosition;
-        Run("wait 2");
-        Assert.NotEqual(start, balloon.localPosition); // Test: floats along its path
+        Transform balloon = Host.FindAll<Test>()[0].transform; // Test: after path Test1, TestThis takes
+        AudioSource horn = Host.Find("Horn").GetComponent<AudioSource>(); // Test2 (which dips below y 4) and fades the horn
+        Assert.True(RunUntil(() => horn.volume == 0.5f, 30));
+        Assert.True(balloon.localPosition.y < 4f);
         Transform camera = Camera.main.transform, runner = Host.Find("CreditsRunner").transform; // SmoothFollow
         Assert.Equal(8f, runner.position.z - camera.position.z, 0);
     }

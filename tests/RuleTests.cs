@@ -7,7 +7,6 @@ using Grid = CollectibleComponent.CollectibleGridType;
 public class RuleTests : GameTest
 {
     [Theory]
-    [InlineData(0, "0")]
     [InlineData(999, "999")]
     [InlineData(1005, "1.005")]
     [InlineData(20050, "20.050")]

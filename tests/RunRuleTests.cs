@@ -195,13 +195,11 @@ public class RunRuleTests : GameTest
     }
 
     // The box appears beside the running (or strafing) runner; the next physics step reports the
-    // hit. Within 30 degrees of ahead kills; a side hit bounces a strafing runner back to its lane
-    // and kills one that is not strafing; a contact under 20% of the body's height is ignored; a
-    // deadly obstacle kills from any side.
+    // hit. Within 30 degrees of ahead kills; a side hit kills a runner that is not strafing (the
+    // bounce of a strafing one is Job07's); a contact under 20% of the body's height is ignored; a
+    // deadly obstacle kills from any side, strafing or not.
     [Theory]
     [InlineData("Front Obstacle", "ahead", "", "dead")]
-    [InlineData("Front Obstacle", "right", "Right", "bounced")]
-    [InlineData("Front Obstacle", "left", "Left", "bounced")]
     [InlineData("Front Obstacle", "right", "", "dead")]
     [InlineData("Front Obstacle", "low", "", "running")]
     [InlineData("Deadly Obstacle", "right", "Right", "dead")]
@@ -224,7 +222,6 @@ public class RunRuleTests : GameTest
 
         Assert.Equal(outcome != "dead", runner.m_isAlive);
         if (outcome != "dead") Assert.Same(lane, runner.m_currLane);
-        if (outcome == "bounced") Assert.True(runner.m_audioSourceDieBump.isPlaying);
     }
 
     // Issue 7, slip 1: the game's own marks (17, 47, 77, 107, 137, 167) prompt jump, jump, slide,
@@ -232,9 +229,7 @@ public class RunRuleTests : GameTest
     [Fact]
     public void TutorialPromptsComeAtTheMarksInOrder()
     {
-        float[] marks = Inactive("Fresh").AddComponent<Avatar>().m_distanceTutorial;
         Menu(tutorial: true);
-        GameManager.avatar.m_distanceTutorial = marks;
         GameManager.IsLanlaViaWActive = true; // obstacles do not kill: only the prompts matter here
         Run("click ButtonPlay");
         var prompts = new[] { ("Swipe up to jump", "Jump"), ("Swipe up to jump", "Jump"), ("Swipe down to slide", "Slide"),
@@ -249,7 +244,7 @@ public class RunRuleTests : GameTest
             Run("key " + prompts[i].Item2 + "\nwait 0.1");
             Assert.NotEqual(0f, Time.timeScale);
         }
-        Assert.False(GameManager.IsTutorial);
+        Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_IS_TUTORIAL, 1)); // seen, and saved
     }
 
     // Issue 7, slip 4: the last step of a curve is cut by the overshoot, so the turn totals 90
