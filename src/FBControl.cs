@@ -17,7 +17,7 @@ public class FBControl : MonoBehaviour
     
     /// <summary>
     /// Lazily creates the shared instance under a lock, so concurrent first reads get the same
-    /// object.
+    /// object. It stands on a game object of its own, which its coroutines need.
     /// </summary>
     public static FBControl Instance
     {
@@ -25,7 +25,7 @@ public class FBControl : MonoBehaviour
             lock (_lock) {
                 // if creates a new one
                 if (_instance == null)
-                    _instance = new FBControl ();
+                    _instance = new GameObject("FBControl").AddComponent<FBControl> ();
 
                 return _instance;
         

@@ -119,9 +119,10 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             var co = new Coroutine { owner = mb, routine = routine };
-            if (mb.go != null && !mb.go.running)
+            if (mb.go == null || !mb.go.running)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
+                Debug.LogError(mb.go == null ? "StartCoroutine: a MonoBehaviour made with new has no game object"
+                    : "Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 co.done = true;
                 return co;
             }

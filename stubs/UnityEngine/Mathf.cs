@@ -17,6 +17,14 @@ namespace UnityEngine
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+
+        // The shortest signed turn from current to target, in -180..180.
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = Repeat(target - current, 360f);
+            return d > 180f ? d - 360f : d;
+        }
         internal static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         internal static float Clamp01(float v) => Clamp(v, 0f, 1f);
     }

@@ -56,7 +56,7 @@ namespace UnityEngine
         internal bool Ready(bool endOfFrame)
         {
             if (done) return false;
-            if (owner.destroyed || owner.go != null && !owner.go.running) { done = true; return false; }
+            if (owner.destroyed || !owner.go.running) { done = true; return false; }
             if (kind == 2 || endOfFrame) return kind == 2 && endOfFrame;
             return Time.frameCount >= frame && (kind == 0 || Time.Reached(at));
         }
