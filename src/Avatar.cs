@@ -326,8 +326,8 @@ public class Avatar : MonoBehaviour
 
 	void OnCollisionEnter (Collision collision)
 	{
-		// During the special event obstacles never kill.
-		if (GameManager.IsLanlaViaWActive) {
+		// During the special event obstacles never kill, and a dead runner is not killed again.
+		if (GameManager.IsLanlaViaWActive || !m_isAlive) {
 			return;
 		}
 
@@ -417,10 +417,9 @@ public class Avatar : MonoBehaviour
 		
 	void OnDestroy ()
 	{
-		// Only MAIN avatars always subscribe, so only they unsubscribe here.
-		if (m_type == AvatarType.MAIN) {
-			GameManager.setVolSFX -= SetVolSFXAvatar;
-		}
+		// MAIN avatars always subscribe and on a retry the one of the last gender does whatever
+		// its type, so every avatar unsubscribes here; removing a handler never added does nothing.
+		GameManager.setVolSFX -= SetVolSFXAvatar;
 	}
 
 	public bool IsRunning ()

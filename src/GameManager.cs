@@ -89,6 +89,8 @@ public class GameManager : MonoBehaviour {
 		GameConfig.barAspirationLimit = DEFAULT_BAR_ASPIRATION_LIMIT;
 		isJokowiShowed = false;
 		_isLanlaViaWActive = false;
+		// A run left from the pause menu during slow motion must not start the next one in it.
+		_isSlowMotion = false;
 		jokowiCount = 0;
 	}
 	void Start() {
@@ -98,10 +100,15 @@ public class GameManager : MonoBehaviour {
 		CheckHiScore();
 		
 		BarAspiration = 0;
+		// The multiplier is static too: cleared first, or a maxed one from the last round would
+		// keep the setter from taking the reset.
+		multiplier = 0;
 		BarMultiplier = 0;
 		tickSpeedCalc = 0f;
 		
 		Time.timeScale = 1;
+		// A retry can come while the last round's ease after slow motion still runs.
+		isTweeningTimeScale = false;
 
 		isWaitingForTurn = false;
 		

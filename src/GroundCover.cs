@@ -65,9 +65,10 @@ public class GroundCover : MonoBehaviour
                 EnvironmentGenerator.Instance.firstGroundCover = this;
             }
         }
-        // Each call adds another trigger collider, so repeated Initialize calls on one strip stack
-        // colliders.
-        BoxCollider col = gameObject.AddComponent<BoxCollider>();
+        // A strip reshaped into a start or end piece keeps the trigger collider it already has.
+        BoxCollider col = GetComponent<BoxCollider>();
+        if (col == null)
+            col = gameObject.AddComponent<BoxCollider>();
         col.size = new Vector3(3, 0.1f, 10);
         col.center = new Vector3(0, 0.05f, 5);
         col.isTrigger = true;
@@ -104,6 +105,7 @@ public class GroundCover : MonoBehaviour
         // strip.
         if (EnvironmentGenerator.Instance.firstGroundCover == this)
             EnvironmentGenerator.Instance.firstGroundCover = nextCover;
+        GroundCover next = nextCover;
         if (nextCover != null) {
             nextCover.prevCover = null;
             // Neighbours are unlinked before reshaping so their own removal does not recurse back
@@ -116,6 +118,10 @@ public class GroundCover : MonoBehaviour
             prevCover.ChangeToEndPart();
             prevCover = null;
         }
+        // When the head went with prevCover, a next strip that stayed (it still has a successor)
+        // heads the chain.
+        if (EnvironmentGenerator.Instance.firstGroundCover == null && next != null && next.nextCover != null)
+            EnvironmentGenerator.Instance.firstGroundCover = next;
         Destroy(gameObject);
     }
 }

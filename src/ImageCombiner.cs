@@ -79,10 +79,12 @@ public class ImageCombiner : MonoBehaviour {
 		
 		int x1,y1;
 		int offsetIndex = 0;
-		for(int x=0;x<location.width;x++) {
-			for(int y=0;y<location.height;y++) {
-				float pixelX = (x+location.x) * widthScale;
-				float pixelY = (y+location.y) * heightScale;
+		// Steps over the base texture's own pixels inside the scaled region, so a base larger than
+		// the reference layout gets every pixel filled.
+		for(int x=0;x<location.width * widthScale;x++) {
+			for(int y=0;y<location.height * heightScale;y++) {
+				float pixelX = location.x * widthScale + x;
+				float pixelY = location.y * heightScale + y;
 				
 				x1 = (int)pixelX;
 				y1 = (int)pixelY;
@@ -97,8 +99,8 @@ public class ImageCombiner : MonoBehaviour {
 				
 				offsetIndex = (int)(y1*offstride + x1);
 				
-				int tx = (int)(x*widthScale2);
-				int ty = (int)(y*heightScale2);
+				int tx = (int)(x*widthScale2/widthScale);
+				int ty = (int)(y*heightScale2/heightScale);
 				
 				Color alphaEval = locationPix[ty*secondTexture.width+tx];
 				if(isFaceMonochrome) {

@@ -148,7 +148,9 @@ public class LaneComponent : MonoBehaviour {
             if (visualPart1) {
                 visualPart1.SetActive(false);
             }
-            if (isLongLane) {
+            // The far road piece goes too: on a long lane it covers the pit's far half, and on the
+            // far half of a split lane it is the lane's only road.
+            if (visualPart2) {
                 visualPart2.SetActive(false);
             }
         }
@@ -369,6 +371,10 @@ public class LaneComponent : MonoBehaviour {
             isPit = false;
             pit.SetActive(false);
             visualPart1.SetActive(true);
+            // A long lane that was not split had its far road piece hidden with the pit.
+            if (isLongLane) {
+                visualPart2.SetActive(true);
+            }
             BoxCollider col = GetComponent<BoxCollider>();
             col.size = new Vector3(1f, 0.1f, 30f);
             col.center = new Vector3(0f, -0.05f, 15f);

@@ -292,9 +292,10 @@ public class LaneGenerator : MonoBehaviour {
 
 			// there must be at least one possible lane along this path that passable from left to right
 			passablePrediction[1] = true;
-			if(!isAtleastOne) {
+			// The guarantee is drawn only among columns that will get a fresh prefab; when all three
+			// reuse split halves there is none to draw, and they stay as they are.
+			if(!isAtleastOne && (nextLanes[0] == null || nextLanes[1] == null || nextLanes[2] == null)) {
 				int guaranteeId = 0;
-				// The guarantee is drawn only among columns that will get a fresh prefab.
 				do {
 					guaranteeId = Random.Range (0, 3);
 				} while(nextLanes[guaranteeId] != null);

@@ -176,15 +176,16 @@ public class NPCAnimGeneral : MonoBehaviour
         m_animation[m_animWalk.name].wrapMode = WrapMode.Loop;
         m_animation.CrossFade(m_animWalk.name);
 
-        // The target can exceed 360, while localEulerAngles.y reads back in the 0 to 360 range.
-        // The loop ends only when the read value falls within 10 degrees.
+        // The target can exceed 360, while localEulerAngles.y reads back in the 0 to 360 range, so
+        // the loop ends once the read value is within 10 degrees of the target as an angle.
         float targetLocEulerY = m_locEulerY + 180;
-        while (Mathf.Abs(targetLocEulerY - transform.localEulerAngles.y) > 10)
+        while (Mathf.Abs(Mathf.DeltaAngle(transform.localEulerAngles.y, targetLocEulerY)) > 10)
         {
             Vector3 tempLocEuler = transform.localEulerAngles;
-            // This eases about 5 × deltaTime of the remaining angle per frame, then snaps to the
-            // target after the loop.
-            tempLocEuler.y = Mathf.Lerp(tempLocEuler.y, targetLocEulerY, 5.0f * Time.deltaTime);
+            // This eases about 5 × deltaTime of the remaining angle per frame, from the read value
+            // taken below the target so the turn stays clockwise, then snaps to the target after
+            // the loop.
+            tempLocEuler.y = Mathf.Lerp(targetLocEulerY - Mathf.Repeat(targetLocEulerY - tempLocEuler.y, 360), targetLocEulerY, 5.0f * Time.deltaTime);
             transform.localEulerAngles = tempLocEuler;
             yield return null;
         }
@@ -212,10 +213,12 @@ public class NPCAnimGeneral : MonoBehaviour
 
         float targetLocEulerY = 360 + (m_locEulerY - 180);
 
-        while (Mathf.Abs(targetLocEulerY - transform.localEulerAngles.y) > 10)
+        // The read value is taken above the target, so a target past 360 is still reached
+        // counter-clockwise.
+        while (Mathf.Abs(Mathf.DeltaAngle(transform.localEulerAngles.y, targetLocEulerY)) > 10)
         {
             tempLocEuler = transform.localEulerAngles;
-            tempLocEuler.y = Mathf.Lerp(tempLocEuler.y, targetLocEulerY, 5.0f * Time.deltaTime);
+            tempLocEuler.y = Mathf.Lerp(targetLocEulerY + Mathf.Repeat(tempLocEuler.y - targetLocEulerY, 360), targetLocEulerY, 5.0f * Time.deltaTime);
             transform.localEulerAngles = tempLocEuler;
             yield return null;
         }

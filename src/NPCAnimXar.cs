@@ -191,15 +191,16 @@ public class NPCAnimXar : MonoBehaviour
         m_animation.CrossFade(m_animWalk.name);
 
         // Target may exceed 360, e.g. start 270 gives 450, while localEulerAngles reads back in
-        // 0..360, so the loop exits only once the read-back value lands within 10 degrees of the
-        // target.
+        // 0..360, so the loop exits once the read-back value is within 10 degrees of the target as
+        // an angle.
         float targetLocEulerY = m_locEulerY + 180f;
-        while(Mathf.Abs(targetLocEulerY - transform.localEulerAngles.y) > 10f)
+        while(Mathf.Abs(Mathf.DeltaAngle(transform.localEulerAngles.y, targetLocEulerY)) > 10f)
         {
             Vector3 tempLocEuler = transform.localEulerAngles;
-            // Eases 5*deltaTime of the remaining gap per frame, then the exact angle is snapped in
-            // below.
-            tempLocEuler.y = Mathf.Lerp(tempLocEuler.y, targetLocEulerY, 5f * Time.deltaTime);
+            // Eases 5*deltaTime of the remaining gap per frame, from the read-back value taken
+            // below the target (e.g. 10 as 370) so the turn stays clockwise, then the exact angle
+            // is snapped in below.
+            tempLocEuler.y = Mathf.Lerp(targetLocEulerY - Mathf.Repeat(targetLocEulerY - tempLocEuler.y, 360f), targetLocEulerY, 5f * Time.deltaTime);
             transform.localEulerAngles = tempLocEuler;
             yield return null;
         }
@@ -227,12 +228,13 @@ public class NPCAnimXar : MonoBehaviour
         m_animation.CrossFade(m_animWalk.name);
 
         // Equals m_locEulerY + 180 written so the value stays between 180 and 540 for inputs of
-        // 0..360.
+        // 0..360. The read-back value is taken above the target (e.g. 359 as 719 for 450), so the
+        // turn stays counter-clockwise.
         float targetLocEulerY = 360f + (m_locEulerY - 180f);
-        while(Mathf.Abs(targetLocEulerY - transform.localEulerAngles.y) > 10f)
+        while(Mathf.Abs(Mathf.DeltaAngle(transform.localEulerAngles.y, targetLocEulerY)) > 10f)
         {
             tempLocEuler = transform.localEulerAngles;
-            tempLocEuler.y = Mathf.Lerp(tempLocEuler.y, targetLocEulerY, 5f * Time.deltaTime);
+            tempLocEuler.y = Mathf.Lerp(targetLocEulerY + Mathf.Repeat(tempLocEuler.y - targetLocEulerY, 360f), targetLocEulerY, 5f * Time.deltaTime);
             transform.localEulerAngles = tempLocEuler;
             yield return null;
         }

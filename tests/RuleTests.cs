@@ -303,12 +303,14 @@ public class RuleTests : GameTest
         Assert.Same(processor.croppedTexture, processor.cropContainer.mainTexture);
     }
 
+    // scale 2: the base has twice the layout's pixels, and every one inside the rectangle takes the face.
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void ImageCombinerBlendsTheFaceThroughTheCoversHoles(bool monochrome)
+    [InlineData(false, 1)]
+    [InlineData(true, 1)]
+    [InlineData(false, 2)]
+    public void ImageCombinerBlendsTheFaceThroughTheCoversHoles(bool monochrome, int scale)
     {
-        ImageCombiner.ORI_WIDTH = ImageCombiner.ORI_HEIGHT = 8; // layout units = base pixels
+        ImageCombiner.ORI_WIDTH = ImageCombiner.ORI_HEIGHT = 8 / scale; // a layout unit is `scale` base pixels
         var combiner = new GameObject("Combiner").AddComponent<ImageCombiner>();
         combiner.isFaceMonochrome = monochrome;
         var cover = new Texture2D(8, 8);
@@ -320,7 +322,7 @@ public class RuleTests : GameTest
         for (int i = 0; i < 64; i++) facePix[i] = new Color(0, 0.5f, 1, i == 2 * 8 + 2 ? 0.4f : 1);
         face.SetPixels(facePix);
 
-        Color[] o = combiner.Combine(cover, face, new Rect { x = 2.6f, y = 2, width = 4, height = 4 }).GetPixels();
+        Color[] o = combiner.Combine(cover, face, new Rect { x = 2.6f / scale, y = 2 / scale, width = 4 / scale, height = 4 / scale }).GetPixels();
 
         float gs = 0.299f * 0 + 0.587f * 0.5f + 0.114f * 1;
         Color f = monochrome ? new Color(gs, gs, gs, 1) : new Color(0, 0.5f, 1, 1);
@@ -338,7 +340,8 @@ public class RuleTests : GameTest
     }
 
     // Covers chained prev <-> next; removing one reshapes its neighbours: one with nothing on its far
-    // side goes too, the others become a start or end piece.
+    // side goes too, the others become a start or end piece (keeping their one trigger box). When
+    // the head goes that way, the strip after the removed one heads the chain.
     [Fact]
     public void GroundCoverRemovalReshapesOrRemovesTheNeighbours()
     {
@@ -347,11 +350,11 @@ public class RuleTests : GameTest
         theme.groundCoverStarts = new[] { Host.MakePrefab(new GameObject("Start")) };
         theme.groundCoverParts = new[] { Host.MakePrefab(new GameObject("Part")) };
         theme.groundCoverEnds = new[] { Host.MakePrefab(new GameObject("End")) };
-        var covers = new GroundCover[5];
-        for (int i = 0; i < 5; i++)
+        var covers = new GroundCover[7];
+        for (int i = 0; i < 7; i++)
         {
             covers[i] = new GameObject("Cover " + i).AddComponent<GroundCover>();
-            covers[i].Initialize(i == 0 ? GroundCover.Type.START : i == 4 ? GroundCover.Type.END : GroundCover.Type.MID, theme);
+            covers[i].Initialize(i == 0 ? GroundCover.Type.START : i == 6 ? GroundCover.Type.END : GroundCover.Type.MID, theme);
             if (i > 0) (covers[i].prevCover, covers[i - 1].nextCover) = (covers[i - 1], covers[i]);
         }
         Assert.Same(covers[0], env.firstGroundCover);
@@ -362,12 +365,19 @@ public class RuleTests : GameTest
         Assert.Same(covers[1], env.firstGroundCover);
         Assert.Null(covers[1].prevCover);
         Assert.Equal("Start(Clone)", covers[1].visual.name);
+        Assert.Single(covers[1].GetComponents<BoxCollider>());
 
-        covers[3].RemoveCover(); // 2 becomes an end piece; 4 has nothing after it and goes too
+        covers[2].RemoveCover(); // the head 1 has nothing before it and goes too; 3 becomes the head
         Host.Frame();
-        Assert.True(covers[3] == null && covers[4] == null);
-        Assert.Null(covers[2].nextCover);
-        Assert.Equal("End(Clone)", covers[2].visual.name);
-        Assert.Same(covers[1], covers[2].prevCover);
+        Assert.True(covers[1] == null && covers[2] == null);
+        Assert.Same(covers[3], env.firstGroundCover);
+        Assert.Equal("Start(Clone)", covers[3].visual.name);
+
+        covers[5].RemoveCover(); // 4 becomes an end piece; 6 has nothing after it and goes too
+        Host.Frame();
+        Assert.True(covers[5] == null && covers[6] == null);
+        Assert.Null(covers[4].nextCover);
+        Assert.Equal("End(Clone)", covers[4].visual.name);
+        Assert.Same(covers[3], covers[4].prevCover);
     }
 }

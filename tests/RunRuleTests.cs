@@ -1,8 +1,10 @@
 // The rules of the run (bars, speed, lanes, the runner) and of the result screen, checked in the
-// example's scenes; the faults mended in issues 7 and 12 each have a test here that fails on the old code.
+// example's scenes; the faults mended in issues 7, 12 and 17 each have a test here that fails on the old code.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using Grid = CollectibleComponent.CollectibleGridType;
@@ -306,5 +308,92 @@ public class RunRuleTests : GameTest
 
         result.resetSharedPhoto(); // what a new capture does first
         Assert.All(Enumerable.Range(0, 5), i => Assert.True(result.hasSharePhoto(i)));
+    }
+
+    // Issue 17, finds 4 and 17 (and slow motion itself): a new round starts at x1, at normal speed
+    // and out of slow motion, even after a maxed multiplier and during the ease back from it.
+    [Fact]
+    public void RetryStartsAtX1AndNormalSpeedAfterAMaxedMultiplierAndDuringTheSlowMotionEase()
+    {
+        StartRun();
+        GameManager.BarMultiplier = 784; // x99
+        Time.timeScale = 1.5f;
+        GameManager.IsSlowMotion = true;
+        GameManager.IsSlowMotion = false; // the ease back to 1.5 begins
+        GameManager.IsSlowMotion = true; // and the next slow motion, left from the pause menu
+        Time.timeScale = 1;
+        Load("Result");
+        Run("wait 0.2\nclick ButtonRetry\nwait 1");
+        Assert.True(GameManager.isStartCountTime);
+        Assert.Equal(1u, GameManager.multiplier);
+        Assert.False(GameManager.IsSlowMotion);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    // Issue 17, finds 7, 8, 15 and 16: a supporter facing the runner's way turns around before it
+    // waves, clockwise on the left and counter-clockwise on the right, from a local yaw past 190 too.
+    [Fact]
+    public void SupportersFacingTheRunnersWayTurnAroundAndWaveFromAnyLocalYaw()
+    {
+        Avatar runner = StartRun();
+        var waves = new List<(Animation animation, string clip)>();
+        foreach (GameObject prefab in new[] { ThemeManager.instance.themes[0].npc[0], ThemeManager.instance.themes[1].npc[0] }) // NPCAnimXar, NPCAnimGeneral
+            foreach (bool right in new[] { false, true })
+            {
+                var side = new GameObject("Side"); // turned a quarter: the supporter's local yaw 270 faces ahead
+                side.transform.position = runner.transform.position + new Vector3(right ? 1 : -1, 0, 6 + 3 * waves.Count);
+                side.transform.rotation = Quaternion.LookRotation(Vector3.right);
+                var supporter = UnityEngine.Object.Instantiate(prefab) as GameObject;
+                supporter.transform.parent = side.transform;
+                supporter.transform.localPosition = Vector3.zero;
+                supporter.transform.localEulerAngles = new Vector3(0, 270, 0);
+                supporter.GetComponent<CollectibleSpecial>().m_isRight = right;
+                waves.Add((supporter.GetComponent<Animation>(), right ? "wave_right" : "wave_left"));
+            }
+        var waved = new HashSet<int>();
+        Assert.True(RunUntil(() =>
+        {
+            for (int i = 0; i < waves.Count; i++)
+                if (waves[i].animation.IsPlaying(waves[i].clip)) waved.Add(i);
+            return waved.Count == waves.Count;
+        }, 5), "waved: " + string.Join(",", waved));
+    }
+
+    // Issue 17, find 14: a row whose three columns all reuse unpassable far halves is laid as it
+    // is; there is no fresh column to make passable.
+    [Fact]
+    public void ARowOfThreeUnpassableFarHalvesIsLaidAsItIs()
+    {
+        Menu();
+        LaneGenerator generator = LaneGenerator.Instance;
+        GameObject[] block = { generator.laneComponentPrefabs.First(p => p.name == "Long Block") };
+        generator.passableLanePrefabs = generator.unPassableLanePrefabs = new[] { block, block, block };
+        generator.nextLanes = new LaneComponent[3];
+        generator.GenerateLanes(true, false, true);
+        LaneComponent[] halves = generator.nextLanes.ToArray();
+        Assert.All(halves, half => Assert.False(half.isPassable));
+        Assert.True(Task.Run(() => generator.GenerateLanes(true, false, false)).Wait(5000), "the row never finished");
+        Assert.Equal(halves, generator.currentLanes);
+    }
+
+    // Issue 17, finds 18 and 20: a pit hides the road over it on either half of a split long
+    // pit lane and on a long one left whole; removing the pit brings that road back.
+    [Fact]
+    public void APitHidesTheRoadOverItOnEachHalfOfALongLaneAndRemovingItShowsTheRoad()
+    {
+        Menu();
+        GameObject block = LaneGenerator.Instance.laneComponentPrefabs.First(p => p.name == "Long Block");
+        LaneComponent near = (UnityEngine.Object.Instantiate(block) as GameObject).GetComponent<LaneComponent>();
+        near.isPit = true;
+        LaneComponent far = near.SplitLane();
+        LaneComponent whole = (UnityEngine.Object.Instantiate(block) as GameObject).GetComponent<LaneComponent>();
+        whole.isPit = true;
+        Host.Frame();
+        foreach (LaneComponent lane in new[] { near, far, whole })
+            Assert.False(lane.visualPart1.activeInHierarchy || lane.visualPart2.activeInHierarchy, lane.name);
+        far.RemovePit(GameManager.avatar.m_vfxSmoke);
+        whole.RemovePit(GameManager.avatar.m_vfxSmoke);
+        Assert.True(far.visualPart1.activeInHierarchy);
+        Assert.True(whole.visualPart1.activeInHierarchy && whole.visualPart2.activeInHierarchy);
     }
 }
