@@ -311,6 +311,7 @@ public class CameoAvatar : MonoBehaviour
 
     void ActJumpDown()
     {
+        m_isLanding = true;
         // animasi
         m_avatarScript.m_animation[m_avatarScript.m_animJumpDown.name].speed = m_avatarScript.m_animJumpDownSpeed;
         m_avatarScript.m_animation[m_avatarScript.m_animJumpDown.name].wrapMode = WrapMode.Once;

@@ -41,6 +41,8 @@ public class CameraFeed : MonoBehaviour {
 	}
 	
 	public void InitCamera() {
+		// A camera started by an earlier call is stopped before another is opened.
+		StopCamera();
 		WebCamDevice[] dev = WebCamTexture.devices;
 		bool camNotFound = false;
 		// The loop does not stop at the first match. With several front cameras the last one wins,

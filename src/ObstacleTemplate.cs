@@ -27,6 +27,9 @@ public class ObstacleTemplate : MonoBehaviour {
 	void Start()
     {
         gameObject.layer = 12;
+        // The placeholder's place in its lane, for a moving template that Initialize did not
+        // record (no roll, no prefab, or not initialized).
+        movementStartPos = transform.position;
     }
 
     /// <summary>
