@@ -113,7 +113,7 @@ namespace UnityEngine
             if (now) { Activate(g); return; }
             Deactivate(g);
             foreach (var co in coroutines)
-                if (co.owner.go != null && !co.owner.go.running) co.done = true;
+                if (!co.owner.go.running) co.done = true;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
