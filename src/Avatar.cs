@@ -331,7 +331,7 @@ public class Avatar : MonoBehaviour
 			return;
 		}
 
-		if (collision.gameObject.tag == "Deadly Obstacle") {
+		if (collision.gameObject.tag == GameManager.TAG_HAZARD_FULLBODY) {
 			// The obstacle must exist in the children of a Deadly Obstacle, otherwise the next
 			// line throws.
 			Obstacle obstacle = collision.gameObject.GetComponentInChildren<Obstacle> ();
@@ -342,9 +342,9 @@ public class Avatar : MonoBehaviour
 			GameManager.SendAnalytics ("Die:Obstacle:Slideable:" + obstacle.isSlideable);
 			GameManager.SendAnalytics ("Die:Obstacle:Jumpable:" + obstacle.isJumpable);
 
-			m_camLookScript.m_cameraShake = 0.25f;
+			m_camLookScript.m_cameraShake = GameManager.CAM_SHAKE;
 			ActDie (obstacleModel, false);
-		} else if (collision.gameObject.tag == "Front Obstacle") {
+		} else if (collision.gameObject.tag == GameManager.TAG_HAZARD_FRONT) {
 			Obstacle obstacle = collision.gameObject.GetComponentInChildren<Obstacle> ();
 			ObstacleModel obstacleModel;
 			if (obstacle != null) {
@@ -376,7 +376,7 @@ public class Avatar : MonoBehaviour
 				// A hit within 30 degrees of straight ahead always kills; a side hit while
 				// strafing bounces the runner back one lane instead.
 				if (angle >= -30 && angle <= 30) {
-					m_camLookScript.m_cameraShake = 0.25f;
+					m_camLookScript.m_cameraShake = GameManager.CAM_SHAKE;
 					ActDie (obstacleModel, false);
 				} else if (angle > 30 && angle <= 179) {
 					m_camLookScript.m_cameraShake = 0.05f;

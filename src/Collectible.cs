@@ -11,12 +11,12 @@ public class Collectible : MonoBehaviour
     // ================================================== Monobehaviour
     void Start()
     {
-        tag = "Star";
+        tag = GameManager.TAG_STAR;
     }
     
     void OnTriggerEnter(Collider coll)
     {
-        if(coll.gameObject.tag == "Collector")
+        if(coll.gameObject.tag == GameManager.TAG_COLLECTOR)
         {
             // Points are scaled by the current multiplier; the aspiration bar only fills while the
             // companion is not active.

@@ -115,7 +115,7 @@ public class CollectibleSpecial : MonoBehaviour
 
     void OnTriggerEnter(Collider coll)
     {
-        if(coll.tag == "Collector")
+        if(coll.tag == GameManager.TAG_COLLECTOR)
         {
             GameManager.avatar.m_isWavingRight = m_isRight;
             GameManager.avatar.m_isWavingLeft = !m_isRight;

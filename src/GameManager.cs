@@ -448,7 +448,7 @@ public class GameManager : MonoBehaviour {
 		GameObject cameoAvatar;
 		// The cameo is the opposite gender. A female cameo goes in the left neighbor lane and a
 		// male one in the right, further behind by m_distanceToAvatar.
-		if(avatar.m_gender == 0) {
+		if(avatar.m_gender == Avatar.AvatarGender.MALE) {
 			// The prefab is marked CAMEO only while instantiating, then set back to MAIN. Keep the
 			// reset, or later player spawns would come out as cameos.
 			avatarFemale.GetComponent<Avatar>().m_type = Avatar.AvatarType.CAMEO;
@@ -503,43 +503,43 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public static void SendAnalytics(string eventName, float? eventValue, Vector3 trackPosition) {
 		GA.API.Design.NewEvent(eventName, eventValue, trackPosition);
-		if ("android:".Length != 0) {
-			GA.API.Design.NewEvent("android:" + eventName, eventValue, trackPosition);
+		if (GameConfig.GA_PLATFORM.Length != 0) {
+			GA.API.Design.NewEvent(GameConfig.GA_PLATFORM + eventName, eventValue, trackPosition);
 		}
 	}
 
 	public static void SendAnalytics(string eventName, Vector3 trackPosition) {
 		GA.API.Design.NewEvent(eventName, trackPosition);
-		if ("android:".Length != 0) {
-			GA.API.Design.NewEvent("android:" + eventName, trackPosition);
+		if (GameConfig.GA_PLATFORM.Length != 0) {
+			GA.API.Design.NewEvent(GameConfig.GA_PLATFORM + eventName, trackPosition);
 		}
 	}
 
 	public static void SendAnalytics(string eventName, float? eventValue, float x, float y, float z) {
 		GA.API.Design.NewEvent(eventName, eventValue, x, y, z);
-		if ("android:".Length != 0) {
-			GA.API.Design.NewEvent("android:" + eventName, eventValue, x, y, z);
+		if (GameConfig.GA_PLATFORM.Length != 0) {
+			GA.API.Design.NewEvent(GameConfig.GA_PLATFORM + eventName, eventValue, x, y, z);
 		}
 	}
 
 	public static void SendAnalytics(string eventName, float x, float y, float z) {
 		GA.API.Design.NewEvent(eventName, x, y, z);
-		if ("android:".Length != 0) {
-			GA.API.Design.NewEvent("android:" + eventName, x, y, z);
+		if (GameConfig.GA_PLATFORM.Length != 0) {
+			GA.API.Design.NewEvent(GameConfig.GA_PLATFORM + eventName, x, y, z);
 		}
 	}
 	
 	public static void SendAnalytics(string eventName, float eventValue) {
 		GA.API.Design.NewEvent(eventName, eventValue);
-		if ("android:".Length != 0) {
-			GA.API.Design.NewEvent("android:" + eventName, eventValue);
+		if (GameConfig.GA_PLATFORM.Length != 0) {
+			GA.API.Design.NewEvent(GameConfig.GA_PLATFORM + eventName, eventValue);
 		}
 	}
 	
 	public static void SendAnalytics(string eventName) {
 		GA.API.Design.NewEvent(eventName);
-		if ("android:".Length != 0) {
-			GA.API.Design.NewEvent("android:" + eventName);
+		if (GameConfig.GA_PLATFORM.Length != 0) {
+			GA.API.Design.NewEvent(GameConfig.GA_PLATFORM + eventName);
 		}
 	}
 	#endregion

@@ -16,7 +16,7 @@ public class GroundCover : MonoBehaviour
 
     void Start()
     {
-        tag = "Ground Cover";
+        tag = GameManager.TAG_GROUND_COVER;
         gameObject.layer = LayerMask.NameToLayer("Ground Cover");
     }
 

@@ -310,10 +310,10 @@ public class LaneComponent : MonoBehaviour {
             List<ObstacleTemplate> newObstacles = new List<ObstacleTemplate>();
             List<ObstacleTemplate> oldObstacles = new List<ObstacleTemplate>();
 
-            Transform obstacleContainer = newLane.transform.FindChild("Obstacles");
+            Transform obstacleContainer = newLane.transform.FindChild(NAME_CONTAINER_OBSTACLES);
             // The cloned obstacles are discarded; the originals past z 30 are moved over instead.
             GameObject.Destroy(obstacleContainer.gameObject);
-            obstacleContainer = new GameObject("Obstacles").transform;
+            obstacleContainer = new GameObject(NAME_CONTAINER_OBSTACLES).transform;
             obstacleContainer.parent = newLane.transform;
             obstacleContainer.localPosition = Vector3.zero;
             obstacleContainer.localRotation = Quaternion.identity;

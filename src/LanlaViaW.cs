@@ -346,7 +346,7 @@ public class LanlaViaW : MonoBehaviour
 
     void OnTriggerEnter(Collider coll)
     {
-        if (coll.tag == "Front Obstacle" || coll.tag == "Deadly Obstacle")
+        if (coll.tag == GameManager.TAG_HAZARD_FRONT || coll.tag == GameManager.TAG_HAZARD_FULLBODY)
         {
             Vector3 pos = coll.transform.position;
             pos.y = m_vfxSmoke.transform.position.y;
@@ -358,7 +358,7 @@ public class LanlaViaW : MonoBehaviour
 
             m_camLookScript.m_cameraShake = 0.05f;
         }
-        else if(coll.tag == "Ground Cover")
+        else if(coll.tag == GameManager.TAG_GROUND_COVER)
         {
             // Ground cover is always removed, but smoke appears only for theme index 2 and only
             // before hiding starts.

@@ -26,7 +26,7 @@ public class ObstacleTemplate : MonoBehaviour {
 	// Use this for initialization
 	void Start()
     {
-        gameObject.layer = 12;
+        gameObject.layer = GameManager.LYR_OBSTACLE;
         // The placeholder's place in its lane, for a moving template that Initialize did not
         // record (no roll, no prefab, or not initialized).
         movementStartPos = transform.position;
@@ -137,21 +137,21 @@ public class ObstacleTemplate : MonoBehaviour {
 	{
 		isFullBodyHazard = false;
 		isFrontHazard = false;
-		gameObject.tag = "Untagged";
+		gameObject.tag = GameManager.TAG_HAZARD_NO;
 	}
 
 	public void SetFrontHazard()
 	{
 		isFullBodyHazard = false;
 		isFrontHazard = true;
-		gameObject.tag = "Front Obstacle";
+		gameObject.tag = GameManager.TAG_HAZARD_FRONT;
 	}
 
 	public void SetFullbodyHazard()
 	{
 		isFullBodyHazard = true;
 		isFrontHazard = false;
-		gameObject.tag = "Deadly Obstacle";
+		gameObject.tag = GameManager.TAG_HAZARD_FULLBODY;
 	}
 
 	/// <summary>

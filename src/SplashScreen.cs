@@ -10,7 +10,7 @@ public class SplashScreen : MonoBehaviour
         // Both events are sent before the static SDK set-up, so they go out even if that set-up
         // fails.
         GameManager.SendAnalytics("Start App");
-        GameManager.SendAnalytics("Version:1.5");
+        GameManager.SendAnalytics("Version:" + GameConfig.APP_VERSION);
         
         // SPTwitter & SPFacebook Static Class Initialization.
         StaticInitialization();
@@ -21,7 +21,7 @@ public class SplashScreen : MonoBehaviour
     // Singleton Class instance initialization.
     public static void StaticInitialization()
     {
-        SPTwitter.instance.Init("YOUR_TWITTER_CONSUMER_KEY", "YOUR_TWITTER_CONSUMER_SECRET");
+        SPTwitter.instance.Init(UIResultManager.TWITTER_CONSUMER_KEY, UIResultManager.TWITTER_CONSUMER_SECRET);
 
         Singleton<SPFacebook>.instance.addEventListener("facebook_inited", FBReady);
 		Singleton<SPFacebook>.instance.Init();
