@@ -69,14 +69,14 @@ public static class Scenes
     {
         var go = Make(name);
         go.layer = GameManager.LYR_GROUND;
-        float length = isLong ? 60 : 30;
+        float length = (isLong ? 2 : 1) * GameConfig.LANE_LENGTH;
         Box(go, new Vector3(0, -0.05f, length / 2), new Vector3(1, 0.1f, length));
         var lane = go.AddComponent<LaneComponent>(); // with its CollectibleComponent (RequireComponent)
         lane.isLongLane = isLong;
         Make(LaneComponent.NAME_CONTAINER_OBSTACLES, go.transform);
         var visuals = Make(LaneComponent.NAME_CONTAINER_VISUAL, go.transform).transform;
         Make("part1", visuals);
-        Make("part2", visuals, 0, 0, 30).SetActive(isLong);
+        Make("part2", visuals, 0, 0, GameConfig.LANE_LENGTH).SetActive(isLong);
         return lane;
     }
 

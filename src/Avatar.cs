@@ -927,9 +927,9 @@ public class Avatar : MonoBehaviour
 			if (m_currLane.isCurveRight) {
 				// Pushes the runner back onto a circle of radius 19 around the pivot after
 				// rotating, so float drift across frames does not widen or narrow the curve.
-				transform.position += (-transform.right * (19 - dist.magnitude));
+				transform.position += (-transform.right * (GameConfig.LANE_CURVE_LENGTH - dist.magnitude));
 			} else {
-				transform.position += (transform.right * (19 - dist.magnitude));
+				transform.position += (transform.right * (GameConfig.LANE_CURVE_LENGTH - dist.magnitude));
 			}
 			if (isFinish) {
 				m_rotDist = 0;

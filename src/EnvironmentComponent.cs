@@ -83,7 +83,7 @@ public class EnvironmentComponent : MonoBehaviour {
             } while (!GameManager.isJokowiShowed && tempOrnament.onlyAfterJokowiShowed);
 
             // DIVIDE
-            int loopCount = tempOrnament.spawnNum <= 0? 30 : 30 / tempOrnament.spawnNum;
+            int loopCount = tempOrnament.spawnNum <= 0? GameConfig.LANE_LENGTH : GameConfig.LANE_LENGTH / tempOrnament.spawnNum;
             float rayOffset = loopCount/2f;
 
             // SPAWN LOOP
@@ -156,7 +156,7 @@ public class EnvironmentComponent : MonoBehaviour {
             // yields 1.
             int loopNum = Random.Range(1, themeSet.maxRoadDetail);
             // Integer division before the float assignment, e.g. 30/4 gives 7, not 7.5.
-            float loopLength = 30 / loopNum;
+            float loopLength = GameConfig.LANE_LENGTH / loopNum;
 
             for (int i = 0; i < loopNum; i++)
             {
@@ -255,18 +255,18 @@ public class EnvironmentComponent : MonoBehaviour {
         GameObject sideBox1 = new GameObject("sideBox1");
         sideBox1.transform.parent = transform;
         // Colliders at 2 track widths to each side, centred on the segment's 30-unit length.
-        sideBox1.transform.localPosition = Vector3.forward * 30 / 2 + Vector3.right * GameConfig.trackWidth * 2;
+        sideBox1.transform.localPosition = Vector3.forward * GameConfig.LANE_LENGTH / 2 + Vector3.right * GameConfig.trackWidth * 2;
         sideBox1.transform.localRotation = Quaternion.identity;
         BoxCollider boxCollider = sideBox1.AddComponent<BoxCollider>();
-        boxCollider.size = new Vector3(1, 1, 30);
+        boxCollider.size = new Vector3(1, 1, GameConfig.LANE_LENGTH);
         boxCollider.center = new Vector3(0, 0.5f, 0);
 
         GameObject sideBox2 = new GameObject("sideBox1");
         sideBox2.transform.parent = transform;
-        sideBox2.transform.localPosition = Vector3.forward * 30 / 2 - Vector3.right * GameConfig.trackWidth * 2;
+        sideBox2.transform.localPosition = Vector3.forward * GameConfig.LANE_LENGTH / 2 - Vector3.right * GameConfig.trackWidth * 2;
         sideBox2.transform.localRotation = Quaternion.identity;
         BoxCollider boxCollider2 = sideBox2.AddComponent<BoxCollider>();
-        boxCollider2.size = new Vector3(1, 1, 30);
+        boxCollider2.size = new Vector3(1, 1, GameConfig.LANE_LENGTH);
         boxCollider2.center = new Vector3(0, 0.5f, 0);
     }
 

@@ -72,13 +72,13 @@ public class EnvironmentGenerator : MonoBehaviour {
 
         GroundCover gc2 = new GameObject("cover 2").AddComponent<GroundCover>();
         gc2.transform.parent = envi.transform;
-        gc2.transform.localPosition = Vector3.forward*30/3;
+        gc2.transform.localPosition = Vector3.forward*GameConfig.LANE_LENGTH/3;
         gc2.transform.localRotation = Quaternion.identity;
         gc2.Initialize(GroundCover.Type.MID, envi.themeSet);
 
         GroundCover gc3 = new GameObject("cover 3").AddComponent<GroundCover>();
         gc3.transform.parent = envi.transform;
-        gc3.transform.localPosition = Vector3.forward * 2*30/3;
+        gc3.transform.localPosition = Vector3.forward * 2*GameConfig.LANE_LENGTH/3;
         gc3.transform.localRotation = Quaternion.identity;
         gc3.Initialize(envi.isEnd ? GroundCover.Type.END : GroundCover.Type.MID, envi.themeSet);
 

@@ -56,14 +56,14 @@ public class LaneComponent : MonoBehaviour {
                 _targetReference.parent = transform;
                 if (isCurveLane) {
                     if (isCurveRight) {
-                        _targetReference.position = transform.position + transform.forward * 19f + transform.right * 19f;
+                        _targetReference.position = transform.position + transform.forward * GameConfig.LANE_CURVE_LENGTH + transform.right * GameConfig.LANE_CURVE_LENGTH;
                         _targetReference.rotation = Quaternion.LookRotation(transform.right);
                     } else {
-                        _targetReference.position = transform.position + transform.forward * 19f - transform.right * 19f;
+                        _targetReference.position = transform.position + transform.forward * GameConfig.LANE_CURVE_LENGTH - transform.right * GameConfig.LANE_CURVE_LENGTH;
                         _targetReference.rotation = Quaternion.LookRotation(-transform.right);
                     }
                 } else {
-                    _targetReference.position = transform.position + transform.forward * 30f * (isLongLane ? 2 : 1);
+                    _targetReference.position = transform.position + transform.forward * GameConfig.LANE_LENGTH * (isLongLane ? 2 : 1);
                     _targetReference.rotation = transform.rotation;
                 }
             }
@@ -157,7 +157,7 @@ public class LaneComponent : MonoBehaviour {
 
         if (isCurveLane) {
             // Same 19-unit radius as the curve target, to the side the curve turns.
-            curvePivot = transform.position + transform.right * 19 * (isCurveRight? 1 : -1);
+            curvePivot = transform.position + transform.right * GameConfig.LANE_CURVE_LENGTH * (isCurveRight? 1 : -1);
         }
     }
 
@@ -191,7 +191,7 @@ public class LaneComponent : MonoBehaviour {
             } else {
                 BoxCollider col = GetComponent<BoxCollider>();
                 if (col != null) {
-                    col.size = new Vector3(1f, 0.1f, 30f);
+                    col.size = new Vector3(1f, 0.1f, GameConfig.LANE_LENGTH);
                     col.center = new Vector3(0f, -0.05f, 15f);
                 }
             }
@@ -246,8 +246,8 @@ public class LaneComponent : MonoBehaviour {
             if (pos < 3.5f) {
                 pos = 3.5f;
             }
-            if (pos > ((isLongLane ? 2 : 1) * 30 - 3.5f)) {
-                pos = ((isLongLane ? 2 : 1) * 30 - 3.5f);
+            if (pos > ((isLongLane ? 2 : 1) * GameConfig.LANE_LENGTH - 3.5f)) {
+                pos = ((isLongLane ? 2 : 1) * GameConfig.LANE_LENGTH - 3.5f);
             }
             pos = (int)pos + .5f;
             obstacles[i].transform.localPosition = new Vector3(0, 0, pos);
@@ -298,7 +298,7 @@ public class LaneComponent : MonoBehaviour {
             LaneComponent newLane = ((GameObject)GameObject.Instantiate(gameObject)).GetComponent<LaneComponent>();
             newLane.transform.parent = transform.parent;
             newLane.name = this.name + "_ext";
-            newLane.transform.position = transform.position + transform.forward * 30;
+            newLane.transform.position = transform.position + transform.forward * GameConfig.LANE_LENGTH;
             newLane.transform.rotation = transform.rotation;
 
             //rebuild the sorting array 
@@ -322,7 +322,7 @@ public class LaneComponent : MonoBehaviour {
             for (int i = 0; i < c; i++) {
                 // Obstacles are moved without changing local z, so in the new lane they keep their
                 // 30 to 60 offset.
-                if (obstacles[i].transform.localPosition.z >= 30) {
+                if (obstacles[i].transform.localPosition.z >= GameConfig.LANE_LENGTH) {
                     obstacles[i].transform.parent = obstacleContainer;
                     oldObstacles.Add(obstacles[i]);
                 } else {
@@ -353,9 +353,9 @@ public class LaneComponent : MonoBehaviour {
                 col2.size = new Vector3(1f, 0.1f, 0.1f);
                 col2.center = new Vector3(0f, -0.05f, 0.05f);
             } else {
-                col1.size = new Vector3(1f, 0.1f, 30f);
+                col1.size = new Vector3(1f, 0.1f, GameConfig.LANE_LENGTH);
                 col1.center = new Vector3(0f, -0.05f, 15f);
-                col2.size = new Vector3(1f, 0.1f, 30f);
+                col2.size = new Vector3(1f, 0.1f, GameConfig.LANE_LENGTH);
                 col2.center = new Vector3(0f, -0.05f, 15f);
             }
 
@@ -376,7 +376,7 @@ public class LaneComponent : MonoBehaviour {
                 visualPart2.SetActive(true);
             }
             BoxCollider col = GetComponent<BoxCollider>();
-            col.size = new Vector3(1f, 0.1f, 30f);
+            col.size = new Vector3(1f, 0.1f, GameConfig.LANE_LENGTH);
             col.center = new Vector3(0f, -0.05f, 15f);
 
 

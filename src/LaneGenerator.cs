@@ -570,11 +570,11 @@ public class LaneGenerator : MonoBehaviour {
 		spawnNumSet = Random.Range(2, 4);
 		spawnPos = new int[spawnNumSet];
 		for(int i = 0; i < spawnNumSet; i++){
-			spawnPos[i] = Random.Range(0, 30); // there are max 30 grids in a lane
+			spawnPos[i] = Random.Range(0, GameConfig.LANE_LENGTH); // there are max 30 grids in a lane
 		}
 
 		//Find transition 
-		LaneComponent transitionCheckLane = collectibleLane.isLongLane && collectibleGrid >= 30 ? collectibleLane : collectibleLane.neighborFront;
+		LaneComponent transitionCheckLane = collectibleLane.isLongLane && collectibleGrid >= GameConfig.LANE_LENGTH ? collectibleLane : collectibleLane.neighborFront;
 		bool transitionCheck = collectibleLane.isPassable && transitionCheckLane != null && !transitionCheckLane.isPit;
 		bool transitionRight = true;
 		bool transitionLeft = true;
@@ -644,7 +644,7 @@ public class LaneGenerator : MonoBehaviour {
 		if(collectibleLane.isPassable) {
 
 			if(transition == 0) {
-				for(int i = 0; i < 30; i++){
+				for(int i = 0; i < GameConfig.LANE_LENGTH; i++){
 					int thisGridPos = collectibleGrid + i;
 					PlaceCollectible(collectibleLane, thisGridPos, collectibleLane.collectibleComponent.gridTypes[thisGridPos]);
 				}
@@ -661,11 +661,11 @@ public class LaneGenerator : MonoBehaviour {
 				length = Random.Range(0, length + 1); 
 
 				bool isPlaced = false;
-				for(int i = 0; i < length-1 && i < 30; i++) {
+				for(int i = 0; i < length-1 && i < GameConfig.LANE_LENGTH; i++) {
 					isPlaced = PlaceCollectible(collectibleLane, i, collectibleLane.collectibleComponent.gridTypes[i]);
 				}
 
-				if(length < 30) {
+				if(length < GameConfig.LANE_LENGTH) {
 					// The midpoint item is placed only if both sides of the switch got an item.
 					isPlaced = PlaceCollectible(towardsLane,  length, towardsLane.collectibleComponent.gridTypes[length]) && isPlaced;
 				} else {
@@ -679,7 +679,7 @@ public class LaneGenerator : MonoBehaviour {
 
 				// continue next lane , ignore gap because the transition only for 30 grids
 				collectibleGrid = length;
-				for(int i = collectibleGrid + 1; i < 30; i++){
+				for(int i = collectibleGrid + 1; i < GameConfig.LANE_LENGTH; i++){
 					PlaceCollectible(collectibleLane, i, collectibleLane.collectibleComponent.gridTypes[i]);
 				}
 			}
@@ -713,11 +713,11 @@ public class LaneGenerator : MonoBehaviour {
 				length = Random.Range(0, length + 1);
 
 				bool isPlaced = false;
-				for(int i = 0; i < length-1 && i < 30; i++) {
+				for(int i = 0; i < length-1 && i < GameConfig.LANE_LENGTH; i++) {
 					isPlaced = PlaceCollectible(collectibleLane, i, collectibleLane.collectibleComponent.gridTypes[i]);
 				}
 
-				if(length < 30) {
+				if(length < GameConfig.LANE_LENGTH) {
 					isPlaced = PlaceCollectible(towardsLane, length, towardsLane.collectibleComponent.gridTypes[length]) && isPlaced;
 				} else {
 					isPlaced = false;
@@ -730,7 +730,7 @@ public class LaneGenerator : MonoBehaviour {
 
 				// continue next lane , ignore gap because the transition only for 30 grids
 				collectibleGrid = length;
-				for(int i = collectibleGrid + 1; i < 30; i++){
+				for(int i = collectibleGrid + 1; i < GameConfig.LANE_LENGTH; i++){
 					PlaceCollectible(collectibleLane, i, collectibleLane.collectibleComponent.gridTypes[i]);
 				}
 			}
@@ -751,7 +751,7 @@ public class LaneGenerator : MonoBehaviour {
 
 		bool isInSpawnLengthProp = false;
 		for(int i = 0; i < spawnNumSet; i++){
-			if(transitionGrid >= spawnPos[i] && transitionGrid < spawnPos[i] + 5){
+			if(transitionGrid >= spawnPos[i] && transitionGrid < spawnPos[i] + SPAWN_COUNT){
 				isInSpawnLengthProp = true;
 			}
 		}
@@ -803,8 +803,8 @@ public class LaneGenerator : MonoBehaviour {
 		}
 
 		for(int i = 0; i < spawnNumSet && !isInSpawnLengthProp; i++){
-			// A grid is inside a window when it is in [start, start + 5).
-			if(gridPos >= spawnPos[i] && gridPos < spawnPos[i] + 5) {
+			// A grid is inside a window when it is in [start, start + SPAWN_COUNT).
+			if(gridPos >= spawnPos[i] && gridPos < spawnPos[i] + SPAWN_COUNT) {
 				isInSpawnLengthProp = true;
 			}
 		}
