@@ -737,8 +737,8 @@ public class Avatar : MonoBehaviour
 		}
 
 		// *special value
-		GameManager.SendAnalytics ("Die:Multiplier", (float)GameManager.BarMultiplier);
-		GameManager.SendAnalytics ("Die:Jokowi Count", (float)GameManager.jokowiCount);
+		GameManager.SendAnalytics ("Die:Multiplier", GameManager.BarMultiplier);
+		GameManager.SendAnalytics ("Die:Jokowi Count", GameManager.jokowiCount);
 		GameManager.SendAnalytics ("Die:Theme Index:" + ThemeManager.instance.activeIndex);
 		GameManager.SendAnalytics ("Result:Distance", GameManager.runDistance);
 		GameManager.SendAnalytics ("Result:Real Score", GameManager.score);

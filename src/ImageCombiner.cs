@@ -97,7 +97,7 @@ public class ImageCombiner : MonoBehaviour {
 				pixelX -= x1;
 				pixelY -= y1;	
 				
-				offsetIndex = (int)(y1*offstride + x1);
+				offsetIndex = y1*offstride + x1;
 				
 				int tx = (int)(x*widthScale2/widthScale);
 				int ty = (int)(y*heightScale2/heightScale);

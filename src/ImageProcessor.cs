@@ -84,8 +84,7 @@ public class ImageProcessor : MonoBehaviour {
 		//GetPixels move img clockwise, so need to revert them
 		//camera phone (cam 0) default capture at landscape mode too, so swap w-h to get portrait image
 				
-		Color32[] snapPix = colors;
-		Color32[] canvas = new Color32[snapPix.Length];
+		Color32[] canvas = new Color32[colors.Length];
 		
 		int canvasWidth = texHeight;
 		int canvasHeight = texWidth;
@@ -117,7 +116,7 @@ public class ImageProcessor : MonoBehaviour {
 			// Index is mirrored on both axes after rotation. RoundToInt absorbs float error from
 			// cos and sin of -90 degrees.
 			int canvasIdx = Mathf.RoundToInt((canvasHeight-1-stY)*canvasWidth+canvasWidth-stX-1);
-			canvas[canvasIdx] = snapPix[i];	
+			canvas[canvasIdx] = colors[i];	
 		}
 		Debug.Log("end copy");
 		

@@ -83,7 +83,7 @@ public class LaneGenerator : MonoBehaviour {
 			GameObject npcInstance = (GameObject)Instantiate(npc[type],pos,targetLane.transform.rotation);
 			npcInstance.name = "NPC tutorial";
 			// Multiplying by -1 turns the NPC to face back toward the player.
-			npcInstance.transform.forward *= (float)direction;
+			npcInstance.transform.forward *= direction;
 			npcInstance.transform.parent = targetLane.transform;
 			npcInstance.GetComponent<CollectibleSpecial>().m_isRight = true;
 
@@ -230,7 +230,7 @@ public class LaneGenerator : MonoBehaviour {
 				} else if (!isSpecialLane && !isSpecialTagging) {
 					// With the default trigger of 0.8, a special stretch can start when the bar
 					// reaches 80% of its limit.
-					if ((float)GameManager.BarAspiration >= aspirationSpecialTrigger * (float)GameConfig.barAspirationLimit) {
+					if (GameManager.BarAspiration >= aspirationSpecialTrigger * GameConfig.barAspirationLimit) {
 						// A theme with no special lanes always falls back to special tagging.
 						isSpecialLane = ThemeManager.instance.activeTheme.specialLanes.Length > 0 && Random.Range (0, 100) < specialLaneProb;
 						isSpecialTagging = !isSpecialLane;
@@ -246,7 +246,7 @@ public class LaneGenerator : MonoBehaviour {
 				// run is pending.
 				if(!GameManager.IsLanlaViaWActive 
 					&& !isForceEmpty 
-					&& (float) GameManager.BarAspiration < 0.5f*(float)GameConfig.barAspirationLimit
+					&& GameManager.BarAspiration < 0.5f*GameConfig.barAspirationLimit
 					&& Random.Range (0, 100) < generateTurnChance) {
 					isGenerateTurn = true;
 				} else if (isSpecialLane) {
@@ -477,7 +477,7 @@ public class LaneGenerator : MonoBehaviour {
 
 				pos2.y = npc[type].transform.position.y;
 				GameObject npcInstance = (GameObject)Instantiate(npc[type],pos2,currentLanes[1].transform.rotation);
-				npcInstance.transform.forward *= (float)direction;
+				npcInstance.transform.forward *= direction;
 				npcInstance.transform.parent = env.transform;
 				npcInstance.GetComponent<CollectibleSpecial>().m_isRight = mutlierMultiplier > 0;
 			}

@@ -532,11 +532,10 @@ public class UIResultManager : MonoBehaviour
 	public void ImageCaptured()
 	{
 		Texture2D croppedTexture	= imageProcessor.croppedTexture;
-		Texture2D resultTexture		= imageProcessor.combiner.resultTexture;
 		
 		// Snap size is stored alongside the PNG so Start can recreate a texture for it next time.
-		PlayerPrefs.SetInt("snapWidth", (int)croppedTexture.width);
-		PlayerPrefs.SetInt("snapHeight", (int)croppedTexture.height);
+		PlayerPrefs.SetInt("snapWidth", croppedTexture.width);
+		PlayerPrefs.SetInt("snapHeight", croppedTexture.height);
 		File.WriteAllBytes(Application.persistentDataPath + PHOTO_PATH, croppedTexture.EncodeToPNG());
 		
 		UpdatePhotoHolder(imageProcessor.combiner.resultTexture);

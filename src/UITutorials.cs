@@ -29,7 +29,7 @@ public class UITutorials : MonoBehaviour
 
 	void Start()
 	{
-		m_uiWHand.SetAnchor((Transform)null);
+		m_uiWHand.SetAnchor(null);
 	}
 
 	void Update() 
