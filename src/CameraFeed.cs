@@ -44,7 +44,7 @@ public class CameraFeed : MonoBehaviour {
 		// A camera started by an earlier call is stopped before another is opened.
 		StopCamera();
 		WebCamDevice[] dev = WebCamTexture.devices;
-		bool camNotFound = false;
+		bool camFound = false;
 		// The loop does not stop at the first match. With several front cameras the last one wins,
 		// and each found camera replaces the earlier WebCamTexture.
 		for(int i=0;i<dev.Length;i++) {
@@ -61,12 +61,12 @@ public class CameraFeed : MonoBehaviour {
 				
 				uiCamTexture.mainTexture = webCamTexture;
 				
-				camNotFound = true;
+				camFound = true;
 			}
 		}
 		
 		// Falls back to the first listed device only when no front camera exists.
-		if(!camNotFound && dev.Length > 0) {
+		if(!camFound && dev.Length > 0) {
 			//no front cam, use back camera
 			Debug.Log("use back camera");
 			if(debugLabel!= null) {
@@ -77,11 +77,11 @@ public class CameraFeed : MonoBehaviour {
 			webCamTexture = new WebCamTexture(deviceName,480,640,12);
 				
 			uiCamTexture.mainTexture = webCamTexture;
-			camNotFound = true;
+			camFound = true;
 		
 		}
 		
-		if(!camNotFound) {
+		if(!camFound) {
 			Debug.Log("Cannnot find camera");
 			if(debugLabel!= null) {
 				debugLabel.text="Cannnot find camera";
@@ -91,7 +91,6 @@ public class CameraFeed : MonoBehaviour {
 			webCamTexture.Play();
 		}
 		
-		// Despite its name, camNotFound is true when a camera was found.
-		isCameraFound = camNotFound;
+		isCameraFound = camFound;
 	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CreditsLaneGenerator : MonoBehaviour {
 
-    private int LANE_IDX;
+    private int laneIdx;
 
     public Transform m_runnerTransform;
 
@@ -77,7 +77,7 @@ public class CreditsLaneGenerator : MonoBehaviour {
             if (nextLanes[i] == null) {
                 GameObject lanePrefab = emptyLanePrefabs;
                 GameObject lane = (GameObject)GameObject.Instantiate(lanePrefab);
-                lane.name = "Lane " + (LANE_IDX++) + " - " + lanePrefab.name;
+                lane.name = "Lane " + (laneIdx++) + " - " + lanePrefab.name;
                 if (currentLanes[i] != null) {
                     lane.transform.position = currentLanes[i].targetDestination;
                     lane.transform.rotation = Quaternion.LookRotation(currentLanes[i].targetForward);

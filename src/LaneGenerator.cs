@@ -355,7 +355,7 @@ public class LaneGenerator : MonoBehaviour {
 					}
 				}
 				GameObject nextLaneGameObject = (GameObject)Instantiate(laneToSpawn);
-				nextLaneGameObject.name = "Lane "+LANE_IDX++ +" - "+ laneToSpawn.name;
+				nextLaneGameObject.name = "Lane "+laneIdx++ +" - "+ laneToSpawn.name;
 
 				if(currentLanes[i] != null) {
 					nextLaneGameObject.transform.position = currentLanes[i].targetDestination;
@@ -463,13 +463,13 @@ public class LaneGenerator : MonoBehaviour {
 
 				// The NPC stands 2 units left or right of the middle lane, and a pit on that side
 				// skips it.
-				float mutlierMultiplier = Random.Range(0, 2) == 0 ? -2f : 2f;
-				if ((mutlierMultiplier < 0 && currentLanes [0].isPit) || (mutlierMultiplier > 0 && currentLanes [2].isPit)) {
+				float sideOffset = Random.Range(0, 2) == 0 ? -2f : 2f;
+				if ((sideOffset < 0 && currentLanes [0].isPit) || (sideOffset > 0 && currentLanes [2].isPit)) {
 					continue;
 				}
 					
 				GameObject[] npc = ThemeManager.instance.activeTheme.npc;
-				Vector3 pos2 = currentLanes[1].transform.position + currentLanes[1].transform.right*mutlierMultiplier + currentLanes[1].transform.forward * pos;
+				Vector3 pos2 = currentLanes[1].transform.position + currentLanes[1].transform.right*sideOffset + currentLanes[1].transform.forward * pos;
 				
 				//add variation
 				int type = Random.Range(0,npc.Length);
@@ -479,7 +479,7 @@ public class LaneGenerator : MonoBehaviour {
 				GameObject npcInstance = (GameObject)Instantiate(npc[type],pos2,currentLanes[1].transform.rotation);
 				npcInstance.transform.forward *= direction;
 				npcInstance.transform.parent = env.transform;
-				npcInstance.GetComponent<CollectibleSpecial>().m_isRight = mutlierMultiplier > 0;
+				npcInstance.GetComponent<CollectibleSpecial>().m_isRight = sideOffset > 0;
 			}
 		}
 	}
@@ -495,10 +495,10 @@ public class LaneGenerator : MonoBehaviour {
 		// left, so sides alternate.
 		for(int i=0;i<10;i++) {
 			int pos = 3*i;
-			float mutlierMultiplier = pos % 2 == 1 ? -2f : 2f;
+			float sideOffset = pos % 2 == 1 ? -2f : 2f;
 
 			GameObject[] npc = ThemeManager.instance.activeTheme.npc;
-			Vector3 pos2 = lane.transform.position + lane.transform.right*mutlierMultiplier + lane.transform.forward * pos;
+			Vector3 pos2 = lane.transform.position + lane.transform.right*sideOffset + lane.transform.forward * pos;
 
 			//add variation
 			int type = Random.Range(0,npc.Length);
@@ -511,7 +511,7 @@ public class LaneGenerator : MonoBehaviour {
 			// The far half of a split lane is linked to its segment only as an extension.
 			npcInstance.transform.parent = (lane.environmentLink != null ? lane.environmentLink : lane.environmentExtLink).transform;
 			CollectibleSpecial npcComponent = npcInstance.GetComponent<CollectibleSpecial>();
-			npcComponent.m_isRight = mutlierMultiplier > 0;
+			npcComponent.m_isRight = sideOffset > 0;
 			npcComponent.m_isSpecialTagging = true;
 		}
 	}
@@ -882,7 +882,7 @@ public class LaneGenerator : MonoBehaviour {
 		return lane.obstacles[id];
 	}
 
-	private int LANE_IDX = 0;
+	private int laneIdx = 0;
 	private const int SPAWN_COUNT = 5;
 
 	public GameObject emptyLanePrefabs;

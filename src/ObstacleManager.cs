@@ -31,9 +31,9 @@ public class ObstacleManager : MonoBehaviour {
 		_instance = this;
 	}
 
-	public GameObject[][] filteredJumpableL;
-    public GameObject[][] filteredJumpableM;
-    public GameObject[][] filteredJumpableR;
+	public GameObject[][] filteredObstaclesL;
+    public GameObject[][] filteredObstaclesM;
+    public GameObject[][] filteredObstaclesR;
     public void FilterObstacle() {
         GameObject[] obstacles = ThemeManager.instance.activeTheme.obstacles;
         FilterObstacle(obstacles);
@@ -45,18 +45,18 @@ public class ObstacleManager : MonoBehaviour {
 	/// GameManager.isJokowiShowed becomes true.
 	/// </summary>
 	public void FilterObstacle(GameObject[] obstacles) {
-	    filteredJumpableL = new GameObject[64][];
-        filteredJumpableM = new GameObject[64][];
-        filteredJumpableR = new GameObject[64][];
+	    filteredObstaclesL = new GameObject[64][];
+        filteredObstaclesM = new GameObject[64][];
+        filteredObstaclesR = new GameObject[64][];
 
-		List<GameObject>[] filteredJumpableListL = new List<GameObject>[64];
-        List<GameObject>[] filteredJumpableListM = new List<GameObject>[64];
-        List<GameObject>[] filteredJumpableListR = new List<GameObject>[64];
+		List<GameObject>[] filteredObstacleListL = new List<GameObject>[64];
+        List<GameObject>[] filteredObstacleListM = new List<GameObject>[64];
+        List<GameObject>[] filteredObstacleListR = new List<GameObject>[64];
 
         for (int i = 0; i < 64; i++) {
-            filteredJumpableListL[i] = new List<GameObject>();
-            filteredJumpableListM[i] = new List<GameObject>();
-            filteredJumpableListR[i] = new List<GameObject>();
+            filteredObstacleListL[i] = new List<GameObject>();
+            filteredObstacleListM[i] = new List<GameObject>();
+            filteredObstacleListR[i] = new List<GameObject>();
 		}
 
         int n = obstacles.Length;
@@ -76,13 +76,13 @@ public class ObstacleManager : MonoBehaviour {
 
                     // One prefab can be listed in several lanes.
                     if(obst.isLeftLane) {
-                        filteredJumpableListL[flag].Add(obst.gameObject);
+                        filteredObstacleListL[flag].Add(obst.gameObject);
                     }
                     if(obst.isMiddleLane) {
-                        filteredJumpableListM[flag].Add(obst.gameObject);
+                        filteredObstacleListM[flag].Add(obst.gameObject);
                     }
                     if(obst.isRightLane) {
-                        filteredJumpableListR[flag].Add(obst.gameObject);
+                        filteredObstacleListR[flag].Add(obst.gameObject);
                     }
 				}
 			}
@@ -90,9 +90,9 @@ public class ObstacleManager : MonoBehaviour {
 
 		// Every slot gets an array, empty when nothing matched, so lookups never hit a null slot.
 		for(int i=0;i<64;i++) {
-            filteredJumpableL[i] = filteredJumpableListL[i].ToArray();
-            filteredJumpableM[i] = filteredJumpableListM[i].ToArray();
-            filteredJumpableR[i] = filteredJumpableListR[i].ToArray();
+            filteredObstaclesL[i] = filteredObstacleListL[i].ToArray();
+            filteredObstaclesM[i] = filteredObstacleListM[i].ToArray();
+            filteredObstaclesR[i] = filteredObstacleListR[i].ToArray();
 		}
 	}
 
@@ -125,7 +125,7 @@ public class ObstacleManager : MonoBehaviour {
         int flag = GetTemplateType(template);
 
         // -1 selects left, 0 selects middle, and any other value selects right.
-        GameObject[][] obsts = lanePos == -1 ? filteredJumpableL : (lanePos == 0 ? filteredJumpableM : filteredJumpableR);
+        GameObject[][] obsts = lanePos == -1 ? filteredObstaclesL : (lanePos == 0 ? filteredObstaclesM : filteredObstaclesR);
 
         // Returns null when no prefab of this type suits the lane.
         if(obsts[flag].Length > 0)

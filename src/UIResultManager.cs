@@ -124,7 +124,7 @@ public class UIResultManager : MonoBehaviour
 
                 // Sharing the blended photo is allowed only while this theme has not been marked
                 // shared since the last capture.
-                isPhotoShare        = hasSharePhoto(selectedIdx);
+                isPhotoShare        = canSharePhoto(selectedIdx);
 
                 labelTakePhoto.text     = "Retake photo";
                 labelNext.gameObject.SetActive(true);
@@ -193,10 +193,9 @@ public class UIResultManager : MonoBehaviour
 
     public static string PHOTO_PATH		= "/Snap.png";
     
-    public bool hasSharePhoto(int idx)
+    public bool canSharePhoto(int idx)
     {
-        // Despite the name, this returns true when the theme has not yet been flagged as shared
-        // (key absent or 0).
+        // True while the theme has not yet been flagged as shared (key absent or 0).
         return (PlayerPrefs.GetInt("shared_"+ idx, 0) == 0);
     }
     

@@ -161,10 +161,10 @@ public class RuleTests : GameTest
         manager.FilterObstacle(new[] { prefab });
 
         Assert.Equal(slot, manager.GetTemplateType(template));
-        Assert.Same(prefab, Assert.Single(manager.filteredJumpableL[slot]));
-        Assert.Same(prefab, Assert.Single(manager.filteredJumpableR[slot]));
-        Assert.Empty(manager.filteredJumpableM[slot]);
-        Assert.Equal(1, Enumerable.Range(0, 64).Sum(i => manager.filteredJumpableL[i].Length));
+        Assert.Same(prefab, Assert.Single(manager.filteredObstaclesL[slot]));
+        Assert.Same(prefab, Assert.Single(manager.filteredObstaclesR[slot]));
+        Assert.Empty(manager.filteredObstaclesM[slot]);
+        Assert.Equal(1, Enumerable.Range(0, 64).Sum(i => manager.filteredObstaclesL[i].Length));
         Assert.Same(prefab, manager.GetRandomObstacle(template, -1));
         Assert.Null(manager.GetRandomObstacle(template, 0));
         Assert.Same(prefab, manager.GetRandomObstacle(template, 1));
@@ -178,11 +178,11 @@ public class RuleTests : GameTest
         bonusOnly.AddComponent<Obstacle>().onlyAfterJokowiShowed = true;
 
         manager.FilterObstacle(new[] { plain, bonusOnly });
-        Assert.All(manager.filteredJumpableM, slot => Assert.Empty(slot));
+        Assert.All(manager.filteredObstaclesM, slot => Assert.Empty(slot));
 
         GameManager.isJokowiShowed = true;
         manager.FilterObstacle(new[] { plain, bonusOnly });
-        Assert.Same(bonusOnly, Assert.Single(manager.filteredJumpableM[17]));
+        Assert.Same(bonusOnly, Assert.Single(manager.filteredObstaclesM[17]));
     }
 
     // A lane whose templates are replaced through the real ObstacleManager by prefabs 3 units long.

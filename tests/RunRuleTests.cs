@@ -307,7 +307,7 @@ public class RunRuleTests : GameTest
         Assert.Equal(photoShare, result.isPhotoShare);
 
         result.resetSharedPhoto(); // what a new capture does first
-        Assert.All(Enumerable.Range(0, 5), i => Assert.True(result.hasSharePhoto(i)));
+        Assert.All(Enumerable.Range(0, 5), i => Assert.True(result.canSharePhoto(i)));
     }
 
     // Issue 17, finds 4 and 17 (and slow motion itself): a new round starts at x1, at normal speed
