@@ -1,4 +1,4 @@
-// The rules the jobs rest on, checked on small objects built for the test (no scene loaded).
+// The rules the game rests on, checked on small objects built for the test (no scene loaded).
 using System.Linq;
 using UnityEngine;
 using Xunit;

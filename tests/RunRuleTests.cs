@@ -1,5 +1,5 @@
 // The rules of the run (bars, speed, lanes, the runner) and of the result screen, checked in the
-// example's scenes; the faults mended in issues 7, 12 and 17 each have a test here that fails on the old code.
+// example's scenes; each fault mended in the game's code has a test here that fails on the old code.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -76,7 +76,7 @@ public class RunRuleTests : GameTest
         }
     }
 
-    // Issue 7, slip 2: the speed-up stops once timeScale reaches speedIncreaseMax.
+    // The speed-up stops once timeScale reaches speedIncreaseMax.
     [Fact]
     public void SpeedUpStopsAtSpeedIncreaseMax()
     {
@@ -109,7 +109,7 @@ public class RunRuleTests : GameTest
         Assert.True(blocked > 40);
     }
 
-    // Job 6: Play schedules medium after easyTimeSpan and hard after easyTimeSpan + mediumTimeSpan of
+    // Play schedules medium after easyTimeSpan and hard after easyTimeSpan + mediumTimeSpan of
     // scaled time (read at Play, so shortened here as in the inspector); each switch changes the set the
     // lanes are then drawn from (medium adds three lanes, hard two more).
     [Fact]
@@ -134,7 +134,7 @@ public class RunRuleTests : GameTest
         }
     }
 
-    // Issue 12, fault 1: only the click that starts the run schedules the switches and sends the
+    // Only the click that starts the run schedules the switches and sends the
     // "Play:" events; not one the ready check refuses, nor the other runner's script again.
     [Fact]
     public void OnlyTheClickThatStartsTheRunSchedulesDifficultyAndSendsPlayEvents()
@@ -152,7 +152,7 @@ public class RunRuleTests : GameTest
         Assert.Single(Regex.Matches(ga, "event_id=\"Play:Theme Index:0\""));
     }
 
-    // Issue 12, fault 2: the far half of a split long lane is linked to its row's segment only as an
+    // The far half of a split long lane is linked to its row's segment only as an
     // extension; a bonus barricade on it still puts its ten supporters in that segment.
     [Fact]
     public void BarricadeOnASplitLanesFarHalfStandsInItsSegment()
@@ -170,7 +170,7 @@ public class RunRuleTests : GameTest
         Assert.True(RunUntil(() => far.environmentExtLink.GetComponentsInChildren<CollectibleSpecial>().Length == 10, 10));
     }
 
-    // Issue 7, slip 3: on an unpassable lane the coin path leaving it reads each grid's own type.
+    // On an unpassable lane the coin path leaving it reads each grid's own type.
     // Here grid 0 has no room and the rest takes jump items (always placed in a special stretch).
     [Fact]
     public void CoinPathOffAnUnpassableLaneUsesEachGridsType()
@@ -198,8 +198,8 @@ public class RunRuleTests : GameTest
 
     // The box appears beside the running (or strafing) runner; the next physics step reports the
     // hit. Within 30 degrees of ahead kills; a side hit kills a runner that is not strafing (the
-    // bounce of a strafing one is Job07's); a contact under 20% of the body's height is ignored; a
-    // deadly obstacle kills from any side, strafing or not.
+    // bounce of a strafing one is in FeatureTests); a contact under 20% of the body's height is
+    // ignored; a deadly obstacle kills from any side, strafing or not.
     [Theory]
     [InlineData("Front Obstacle", "ahead", "", "dead")]
     [InlineData("Front Obstacle", "right", "", "dead")]
@@ -226,7 +226,7 @@ public class RunRuleTests : GameTest
         if (outcome != "dead") Assert.Same(lane, runner.m_currLane);
     }
 
-    // Issue 7, slip 1: the game's own marks (17, 47, 77, 107, 137, 167) prompt jump, jump, slide,
+    // The game's own marks (17, 47, 77, 107, 137, 167) prompt jump, jump, slide,
     // slide, right, left, each pausing the run on the frame that reaches the mark.
     [Fact]
     public void TutorialPromptsComeAtTheMarksInOrder()
@@ -249,7 +249,7 @@ public class RunRuleTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt(GameManager.KEY_IS_TUTORIAL, 1)); // seen, and saved
     }
 
-    // Issue 7, slip 4: the last step of a curve is cut by the overshoot, so the turn totals 90
+    // The last step of a curve is cut by the overshoot, so the turn totals 90
     // degrees and the runner leaves the curve on the next lane's line. A high speed makes each
     // step turn about 6 degrees, so a wrong last step shows.
     [Fact]
@@ -272,7 +272,7 @@ public class RunRuleTests : GameTest
         Assert.Equal(0f, off.x * r.x + off.y * r.y + off.z * r.z, 2);
     }
 
-    // Issue 7, slip 5: the glow waits m_delayShine seconds before it fades in.
+    // The glow waits m_delayShine seconds before it fades in.
     [Fact]
     public void ShineWaitsItsDelayBeforeFadingIn()
     {
@@ -310,7 +310,7 @@ public class RunRuleTests : GameTest
         Assert.All(Enumerable.Range(0, 5), i => Assert.True(result.canSharePhoto(i)));
     }
 
-    // Issue 17, finds 4 and 17 (and slow motion itself): a new round starts at x1, at normal speed
+    // A new round starts at x1, at normal speed
     // and out of slow motion, even after a maxed multiplier and during the ease back from it.
     [Fact]
     public void RetryStartsAtX1AndNormalSpeedAfterAMaxedMultiplierAndDuringTheSlowMotionEase()
@@ -330,7 +330,7 @@ public class RunRuleTests : GameTest
         Assert.Equal(1f, Time.timeScale);
     }
 
-    // Issue 17, finds 7, 8, 15 and 16: a supporter facing the runner's way turns around before it
+    // A supporter facing the runner's way turns around before it
     // waves, clockwise on the left and counter-clockwise on the right, from a local yaw past 190 too.
     [Fact]
     public void SupportersFacingTheRunnersWayTurnAroundAndWaveFromAnyLocalYaw()
@@ -359,7 +359,7 @@ public class RunRuleTests : GameTest
         }, 5), "waved: " + string.Join(",", waved));
     }
 
-    // Issue 17, find 14: a row whose three columns all reuse unpassable far halves is laid as it
+    // A row whose three columns all reuse unpassable far halves is laid as it
     // is; there is no fresh column to make passable.
     [Fact]
     public void ARowOfThreeUnpassableFarHalvesIsLaidAsItIs()
@@ -376,7 +376,7 @@ public class RunRuleTests : GameTest
         Assert.Equal(halves, generator.currentLanes);
     }
 
-    // Issue 17, finds 18 and 20: a pit hides the road over it on either half of a split long
+    // A pit hides the road over it on either half of a split long
     // pit lane and on a long one left whole; removing the pit brings that road back.
     [Fact]
     public void APitHidesTheRoadOverItOnEachHalfOfALongLaneAndRemovingItShowsTheRoad()

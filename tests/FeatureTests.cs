@@ -1,4 +1,4 @@
-// One test per job of design.md's "The jobs", driven as the program joins it: the example's scene
+// One test per feature of the game, driven as the program joins it: the example's scene
 // stand-ins, frames, and the example's typed commands (click, swipe, key, wait).
 using System;
 using System.IO;
@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobTests : GameTest
+public class FeatureTests : GameTest
 {
     // ---- helpers
 
@@ -30,10 +30,8 @@ public class JobTests : GameTest
         return tex;
     }
 
-    // ---- 1..19
-
     [Fact]
-    public void Job01_SplashInitialisesSocialSendsAnalyticsAndOpensMenuAfter4s()
+    public void SplashInitialisesSocialSendsAnalyticsAndOpensMenuAfter4s()
     {
         Load("Splash");
         Run("wait 3.9");
@@ -48,7 +46,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_LoadingOpensStoredSceneAndSubmitsAnalytics()
+    public void LoadingOpensStoredSceneAndSubmitsAnalytics()
     {
         Load("Result");
         Run("wait 0.5");
@@ -62,7 +60,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_MenuChoosesRunnerBySwipeKeyAndButtonAndSavesIt()
+    public void MenuChoosesRunnerBySwipeKeyAndButtonAndSavesIt()
     {
         PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, 0); // the first prompt (at 2.9 s) would stop the clock
         Load("LaneTest");
@@ -77,7 +75,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job04_CostumeCyclesBothRunnersAndIsSaved()
+    public void CostumeCyclesBothRunnersAndIsSaved()
     {
         Load("LaneTest");
         Run("wait 1\nclick ButtonCostume\nclick ButtonCostume\nclick ButtonCostume\nclick ButtonCostume");
@@ -90,7 +88,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_OptionsTogglesMusicAndSoundAndSavesThem()
+    public void OptionsTogglesMusicAndSoundAndSavesThem()
     {
         Load("LaneTest");
         Run("wait 2\nclick ButtonOptions\nwait 1\nclick ButtonBGMOn\nclick ButtonSFXOn\nwait 1");
@@ -110,7 +108,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job06_RunGeneratesAheadSpeedsUpAndScoresDistance()
+    public void RunGeneratesAheadSpeedsUpAndScoresDistance()
     {
         Avatar runner = StartRun();
         Run("wait 10");
@@ -129,7 +127,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job07_StrafeJumpSlideAndSideHitBouncesBack()
+    public void StrafeJumpSlideAndSideHitBouncesBack()
     {
         Avatar runner = StartRun();
         Run("key Left\nwait 0.6");
@@ -155,7 +153,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job08_CoinAddsFiftyTimesMultiplierFillsBarAndClimbsCombo()
+    public void CoinAddsFiftyTimesMultiplierFillsBarAndClimbsCombo()
     {
         Avatar runner = StartRun();
         GameManager.BarMultiplier = 8; // x2, as after eight supporters
@@ -173,7 +171,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_PassingSupporterPopsUpAndRaisesMultiplier()
+    public void PassingSupporterPopsUpAndRaisesMultiplier()
     {
         Avatar runner = StartRun();
         GameManager.BarMultiplier = 7;
@@ -189,7 +187,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_FullBarBringsCompanionCameoSlowMotionThenThemeCyclesAndLimitRises()
+    public void FullBarBringsCompanionCameoSlowMotionThenThemeCyclesAndLimitRises()
     {
         StartRun();
         int theme = ThemeManager.instance.activeIndex;
@@ -209,7 +207,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_CurveTakesChosenBranchAndDisposesTheOther()
+    public void CurveTakesChosenBranchAndDisposesTheOther()
     {
         Avatar runner = StartRun();
         LaneGenerator.Instance.isGenerateTurn = true;
@@ -229,7 +227,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_FrontHitKillsSavesHiScoreAndShowsResultAfter5s()
+    public void FrontHitKillsSavesHiScoreAndShowsResultAfter5s()
     {
         Avatar runner = StartRun();
         Hazard(runner, 0, 3, new Vector3(1, 3, 1));
@@ -246,7 +244,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_PitFallKills()
+    public void PitFallKills()
     {
         Avatar runner = StartRun();
         runner.m_currLane.neighborFront.IsPit = true; // the lane ahead keeps only its thin pit edge
@@ -257,7 +255,7 @@ public class JobTests : GameTest
 
     // The first prompt; the six in order, at their marks, are RunRuleTests' TutorialPromptsComeAtTheMarksInOrder.
     [Fact]
-    public void Job13_TutorialPromptsPauseUntilTheMatchingInput()
+    public void TutorialPromptsPauseUntilTheMatchingInput()
     {
         Load("LaneTest");
         Run("wait 2\nclick ButtonPlay");
@@ -271,7 +269,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job14_PauseByButtonOrEscapeResumesTogglesAndGoesHome()
+    public void PauseByButtonOrEscapeResumesTogglesAndGoesHome()
     {
         StartRun();
         Run("click ButtonPause\nwait 1");
@@ -294,7 +292,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_ResultAfterBonusTakesBlendedPhotoSharesAndRetries()
+    public void ResultAfterBonusTakesBlendedPhotoSharesAndRetries()
     {
         string camera = Path.Combine(DataPath, "camera.png");
         var frame = new Texture2D(640, 480);
@@ -334,7 +332,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_CreditsShowSupportersCaptionsAndGoHome()
+    public void CreditsShowSupportersCaptionsAndGoHome()
     {
         Load("Credits");
         Run("wait 4");
@@ -350,7 +348,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job17_EscapeInMenuQuits()
+    public void EscapeInMenuQuits()
     {
         Load("LaneTest");
         Run("wait 1");
@@ -360,7 +358,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job18_FacebookPostsTheScoreOrUploadsTheSavedSnapBlend()
+    public void FacebookPostsTheScoreOrUploadsTheSavedSnapBlend()
     {
         GameManager.score = 1234; // no snap yet: a score post
         Load("Result");
@@ -385,7 +383,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_MenuAndRunSceneComponentsDoTheirWork()
+    public void MenuAndRunSceneComponentsDoTheirWork()
     {
         PlayerPrefs.SetInt(GameManager.KEY_IS_TUTORIAL, 0);
         Load("LaneTest");
@@ -419,7 +417,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_FloodThemeLaysGroundCoverChainAndItsSupportersWatchTheRunner()
+    public void FloodThemeLaysGroundCoverChainAndItsSupportersWatchTheRunner()
     {
         PlayerPrefs.SetInt("theme_idx", 2); // the flood theme, as saved by the last bonus
         Avatar runner = StartRun();
@@ -442,7 +440,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_SplashTapResultReaderAndCreditsFollowers()
+    public void SplashTapResultReaderAndCreditsFollowers()
     {
         Load("Splash");
         Host.SetMouse(true, new Vector3(540, 960, 0)); // ClickToChangeScene
